@@ -1,0 +1,91 @@
+using System;
+using System.Data.SqlClient;
+using System.Data;
+
+namespace EVSAVEL
+{
+    class dll
+    {
+        string str = "Data Source=sqlserver.example,3300;Initial Catalog=DCSONLINE;User ID=sa;Password=YOUR_DB_PASSWORD";
+        public SqlDataReader read(string s, string cloud)
+        {
+            SqlConnection con = new SqlConnection("Data Source=" + cloud + ";Initial Catalog=RALNEZOStartup;User ID=sa;Password=YOUR_DB_PASSWORD");
+            SqlCommand cmd = new SqlCommand(s);
+            cmd.Connection = con;
+            con.Open();
+            return cmd.ExecuteReader(CommandBehavior.CloseConnection);
+        }
+        public DataTable read1(string s, string cloud)
+        {
+            SqlConnection con = new SqlConnection("Data Source=" + cloud + ";Initial Catalog=RALNEZOStartup;User ID=sa;Password=YOUR_DB_PASSWORD");
+            SqlCommand cmd = new SqlCommand(s);
+
+            cmd.Connection = con;
+            con.Open();
+            SqlDataAdapter da = new SqlDataAdapter(cmd);
+            DataTable table = new DataTable();
+            da.Fill(table);
+            cmd.Connection.Close();
+            con.Close();
+            return table;
+        }
+        public SqlDataReader read3(string s, string cloud, string database)
+        {
+            SqlConnection con = new SqlConnection("Data Source=" + cloud + ";Initial Catalog=" + database + ";User ID=sa;Password=YOUR_DB_PASSWORD");
+            SqlCommand cmd = new SqlCommand(s);
+            cmd.Connection = con;
+            con.Open();
+            return cmd.ExecuteReader(CommandBehavior.CloseConnection);
+        }
+        public SqlDataReader read4(string s)
+        {
+            SqlConnection con = new SqlConnection(str);
+            SqlCommand cmd = new SqlCommand(s);
+            cmd.Connection = con;
+            con.Open();
+            return cmd.ExecuteReader(CommandBehavior.CloseConnection);
+        }
+        public int insert(string spname, string[] param, string[] values, string cloud, string database)
+        {
+            SqlConnection con = new SqlConnection("Data Source=" + cloud + ";Initial Catalog=" + database + ";User ID=sa;Password=YOUR_DB_PASSWORD");
+            SqlCommand cmd = new SqlCommand(spname);
+            cmd.Connection = con;
+            con.Open();
+            cmd.CommandType = CommandType.StoredProcedure;
+            for (int i = 0; i < param.Length; i++)
+            {
+                cmd.Parameters.AddWithValue(param[i], values[i]);
+            }
+            int s = Convert.ToInt32(cmd.ExecuteScalar());
+            cmd.Connection.Close();
+            con.Close();
+            return s;
+        }
+        public int insert1(string spname, string[] param, string[] values)
+        {
+            SqlConnection con = new SqlConnection(str);
+            SqlCommand cmd = new SqlCommand(spname);
+            cmd.Connection = con;
+            con.Open();
+            cmd.CommandType = CommandType.StoredProcedure;
+            for (int i = 0; i < param.Length; i++)
+            {
+                cmd.Parameters.AddWithValue(param[i], values[i]);
+            }
+            int s = Convert.ToInt32(cmd.ExecuteScalar());
+            cmd.Connection.Close();
+            con.Close();
+            return s;
+        }
+        public SqlDataReader dataread(string spname)
+        {
+
+            SqlConnection con = new SqlConnection(str);
+            SqlCommand cmd = new SqlCommand(spname);
+            cmd.Connection = con;
+            con.Open();
+            return cmd.ExecuteReader(CommandBehavior.CloseConnection);
+
+        }
+    }
+}
