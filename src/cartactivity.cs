@@ -3,10 +3,8 @@ using System;
 using Android.App;
 using Android.Content;
 using Android.OS;
-using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using Java.IO;
 using SQLite;
 using Mono.Data.Sqlite;
 using System.IO;
@@ -14,7 +12,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Android.Graphics.Drawables;
 using Android.Graphics;
-using Android.Views.InputMethods;
 
 namespace EVSAVEL
 {

@@ -10,7 +10,6 @@ using Mono.Data.Sqlite;
 using System.IO;
 using AlertDialog = Android.App.AlertDialog;
 using Android.Graphics.Drawables;
-using Android.Content.PM;
 using Android.Text;
 using AndroidViewKeyEvent = Android.Views.KeyEvent;
 using AndroidKeys = Android.Views.Keycode;

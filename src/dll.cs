@@ -6,7 +6,7 @@ namespace EVSAVEL
 {
     class dll
     {
-        string str = "Data Source=sqlserver.example,3300;Initial Catalog=DCSONLINE;User ID=sa;Password=YOUR_DB_PASSWORD";
+        string str = Environment.GetEnvironmentVariable("DCSONLINE") ?? "Data Source=sqlserver.example,3300;Initial Catalog=DCSONLINE;User ID=sa;Password=YOUR_DB_PASSWORD";
         public SqlDataReader read(string s, string cloud)
         {
             SqlConnection con = new SqlConnection("Data Source=" + cloud + ";Initial Catalog=RALNEZOStartup;User ID=sa;Password=YOUR_DB_PASSWORD");

@@ -2,20 +2,13 @@ using System;
 using Android.App;
 using Android.Content;
 using Android.OS;
-using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using Android.Support.V4.View;
 using System.Data.SqlClient;
 using Android.Graphics;
 using Android.Graphics.Drawables;
-using Android.Util;
-using Android.Views.InputMethods;
-using Android.Bluetooth;
-using Java.Util;
 using Java.Lang;
-using Android.Support.V4.App;
-using Android.Support.V4.Widget;
 using Android.Preferences;
 
 namespace EVSAVEL

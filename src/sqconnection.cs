@@ -10,12 +10,12 @@ using Android.Views;
 using Android.Widget;
 using Android.Graphics;
 using Android.Content;
-using Android.Content.PM;
 using Android.Preferences;
 using Android.Text;
 using Mono.Data.Sqlite;
 using System.Threading;
 using System.IO;
+using SQLite;
 
 namespace EVSAVEL
 {
@@ -280,6 +280,190 @@ namespace EVSAVEL
             {
                 z = z + data[i];
             }
+        }
+    }
+
+    /// <summary>
+    /// The screens' shared state, and the local store (cloud.db3): downloads of the company's master data
+    /// from the cloud, the lists the spinners and lists show, and the upload of the orders saved on the phone.
+    /// </summary>
+    internal class sqconnection
+    {
+        public static string cloud, code, clientId, UserName, waiter, mVchID, mPrefix, privilage, TableName, ChairID, categoryName, Orderno, mVoucherCategoryIDS;
+        public static int changeclient, exist, OfflineOrders, listviewdetails, PrintedOrders, edit, tableID, ccid, PriceListID, categoryID;
+        // Each get method fills its list in place and returns it, so a position in an adapter indexes the list.
+        public List<spinnerdata> sdata = new List<spinnerdata>();
+        public List<spinnerdata> cdata = new List<spinnerdata>();
+        public List<spinnerdata> idata = new List<spinnerdata>();
+        public List<ItemData> categorydata = new List<ItemData>();
+        bll obj = new bll();
+        static string dbPath = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "cloud.db3");
+
+        static int toint(object value)
+        {
+            return value == DBNull.Value ? 0 : Convert.ToInt32(value);
+        }
+
+        static decimal todecimal(object value)
+        {
+            return value == DBNull.Value ? 0 : Convert.ToDecimal(value);
+        }
+
+        /// <summary>
+        /// Replaces a local table's rows, so that downloading again doubles nothing.
+        /// </summary>
+        void replace<T>(List<T> rows)
+        {
+            using (var db = new SQLiteConnection(dbPath))
+            {
+                db.RunInTransaction(() =>
+                {
+                    db.DeleteAll<T>();
+                    db.InsertAll(rows);
+                });
+            }
+        }
+
+        List<T> download<T>(SqlDataReader dr, Func<SqlDataReader, T> row)
+        {
+            var rows = new List<T>();
+            using (dr)
+            {
+                while (dr.Read())
+                {
+                    rows.Add(row(dr));
+                }
+            }
+            return rows;
+        }
+
+        public List<spinnerdata> getCompanyList(string clientid, string cloud)
+        {
+            sdata.Clear();
+            sdata.AddRange(download(obj.viewcompany(clientid, cloud), dr => new spinnerdata { Id = Convert.ToInt64(dr["companyid"]), Name = dr["COMPANYCODE"].ToString() }));
+            return sdata;
+        }
+
+        public void save1(string mobile, string cloudname, string clientid, string company)
+        {
+            replace(new List<TABLELOGIN> { new TABLELOGIN { mobile = mobile, cloudname = cloudname, clientid = clientid, companycode = company } });
+        }
+
+        public void createvouchertable(string cloud, string code)
+        {
+            replace(download(obj.viewvouchertype(cloud, code), dr => new TABLEVOUCHER { VchID = toint(dr["VchTypeID"]), VchType = dr["VchType"].ToString(), numberingcode = dr["numberingcode"].ToString(), SubWindowCategoryIDs = dr["SubWindowCategoryIDs"].ToString() }));
+        }
+
+        public void createusertable(string cloud, string code)
+        {
+            replace(download(obj.insertusermaster(cloud, code), dr => new TABLEUSER { UserName = dr["UserName"].ToString(), pwd = dr["pwd"].ToString(), GroupID = dr["GroupID"].ToString(), EmpID = dr["EmpID"].ToString(), KOTVchTypeID = dr["KOTVchTypeID"].ToString(), KOTPrefix = dr["KOTPrefix"].ToString() }));
+        }
+
+        public void creatmaxorderno(string cloud, string code)
+        {
+            replace(download(obj.syncstatusview1(cloud, code), dr => new TABLEORDERNO { MaxOrderNo = toint(dr["orderno"]), VoucherTypeID = toint(dr["vchtypeid"]) }));
+        }
+
+        public void creatcategorytable(string cloud, string code)
+        {
+            replace(download(obj.viewcategory(cloud, code), dr => new TABLECATEGORY { CategoryID = toint(dr["CategoryID"]), Category = dr["Category"].ToString() }));
+        }
+
+        public void creatItemtable(string cloud, string code)
+        {
+            replace(download(obj.insertitem(cloud, code), dr => new TABLEITEM { ItemID = toint(dr["ItemID"]), ItemName = dr["ItemName"].ToString(), ItemCode = dr["ItemCode"].ToString(), cid = toint(dr["CategoryID"]), Srate = todecimal(dr["Srate"]) }));
+        }
+
+        public void creatlastcompanytable(string company)
+        {
+            replace(new List<TABLEMEMLAST> { new TABLEMEMLAST { company = company } });
+        }
+
+        public void createTable(string cloud, string code)
+        {
+            replace(download(obj.viewTable(cloud, code), dr => new TABLETABLE { TableId = toint(dr["TableID"]), TableName = dr["TableName"].ToString(), PriceListID = toint(dr["PriceListID"]), ccid = toint(dr["ccid"]) }));
+        }
+
+        public void createWaiter(string cloud, string code)
+        {
+            replace(download(obj.viewWaiter(cloud, code), dr => new TABLEWAITER { EmpID = toint(dr["EmpID"]), Name = dr["Name"].ToString() }));
+        }
+
+        public void createSpecialInstruction(string cloud, string code)
+        {
+            replace(download(obj.viewsplInstruction(cloud, code), dr => new TABLESPLINSTRUCTION { ID = toint(dr["ID"]), SplInstruction = dr["SplInstruction"].ToString() }));
+        }
+
+        public void createPriceList(string cloud, string code)
+        {
+            replace(download(obj.viewPriceList(cloud, code), dr => new TABLEPRICELIST { PriceListID = toint(dr["PLID"]), PriceList = dr["PriceList"].ToString(), PLSrate = todecimal(dr["PLSrate"]), ItemID = toint(dr["ItemID"]) }));
+        }
+
+        public List<ItemData> getcategory()
+        {
+            categorydata.Clear();
+            using (var db = new SQLiteConnection(dbPath))
+            {
+                categorydata.AddRange(db.Table<TABLECATEGORY>().ToList().Select(c => new ItemData(c.Category, c.CategoryID)));
+            }
+            return categorydata;
+        }
+
+        /// <summary>
+        /// The tables, after an "All" entry (Id 0) that the screens use as "no table filter".
+        /// </summary>
+        public List<spinnerdata> getTable()
+        {
+            sdata.Clear();
+            sdata.Add(new spinnerdata { Id = 0, Name = "All", PriceListID = "0", ccid = "0" });
+            using (var db = new SQLiteConnection(dbPath))
+            {
+                sdata.AddRange(db.Table<TABLETABLE>().ToList().Select(t => new spinnerdata { Id = t.TableId, Name = t.TableName, PriceListID = t.PriceListID.ToString(), ccid = t.ccid.ToString() }));
+            }
+            return sdata;
+        }
+
+        public List<spinnerdata> getchair()
+        {
+            cdata.Clear();
+            using (var db = new SQLiteConnection(dbPath))
+            {
+                cdata.AddRange(db.Table<TABLEWAITER>().ToList().Select(w => new spinnerdata { Id = w.EmpID, Name = w.Name }));
+            }
+            return cdata;
+        }
+
+        public List<spinnerdata> getsplInstructions()
+        {
+            idata.Clear();
+            using (var db = new SQLiteConnection(dbPath))
+            {
+                idata.AddRange(db.Table<TABLESPLINSTRUCTION>().ToList().Select(i => new spinnerdata { Id = i.ID, Name = i.SplInstruction }));
+            }
+            return idata;
+        }
+
+        /// <summary>
+        /// Uploads every order saved on the phone, line by line, through the cloud's sp_sync; an uploaded
+        /// order and its lines are removed from the phone, and the numbering is read again from the cloud.
+        /// </summary>
+        public void sync(string cloud, string code, string vchid, string waiter)
+        {
+            using (var db = new SQLiteConnection(dbPath))
+            {
+                foreach (var order in db.Table<TABLEORDER>().ToList())
+                {
+                    string date = Convert.ToDateTime(order.InvDate).ToString("dd-MMM-yyyy hh:mm:ss");
+                    foreach (var line in db.Table<TABLEORDERITEM>().Where(l => l.InvID == order.id).ToList())
+                    {
+                        obj.sync(line.ItemId.ToString(), line.Rate.ToString(), line.Qty.ToString(), "0", order.AutoNum.ToString(), order.TableID.ToString(),
+                            order.ccid.ToString(), waiter, vchid, UserName, date, line.InstructionID, order.InvNo, cloud, code);
+                    }
+                    db.Table<TABLEORDERITEM>().Delete(l => l.InvID == order.id);
+                    db.Delete(order);
+                }
+            }
+            creatmaxorderno(cloud, code);
         }
     }
 }

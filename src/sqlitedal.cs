@@ -1,11 +1,9 @@
 using Android.App;
 using Android.Content;
 using Android.OS;
-using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using SQLite;
-using Java.IO;
 
 
 namespace EVSAVEL
@@ -185,6 +183,138 @@ namespace EVSAVEL
         public int MaxOrderNo { get; set; }
         [MaxLength(15)]
         public int VoucherTypeID { get; set; }
+    }
+
+    /// <summary>
+    /// Voucher types of the company; SubWindowCategoryIDs limits the categories a KOT voucher lists.
+    /// </summary>
+    class TABLEVOUCHER
+    {
+        [PrimaryKey, AutoIncrement, Column("_Id")]
+        public int id { get; set; }
+        [MaxLength(15)]
+        public int VchID { get; set; }
+        [MaxLength(30)]
+        public string VchType { get; set; }
+        [MaxLength(30)]
+        public string numberingcode { get; set; }
+        [MaxLength(100)]
+        public string SubWindowCategoryIDs { get; set; }
+    }
+
+    /// <summary>
+    /// The device's registration record, as sent to DCSONLINE.
+    /// </summary>
+    class TABLEIMEI
+    {
+        [PrimaryKey, AutoIncrement, Column("_Id")]
+        public int id { get; set; }
+        [MaxLength(30)]
+        public string clientid { get; set; }
+        [MaxLength(30)]
+        public string imei { get; set; }
+        [MaxLength(30)]
+        public string date { get; set; }
+        [MaxLength(15)]
+        public string mobile { get; set; }
+        [MaxLength(30)]
+        public string company { get; set; }
+        [MaxLength(15)]
+        public string status { get; set; }
+    }
+
+    /// <summary>
+    /// Items downloaded for the company; cid is the item's CategoryID.
+    /// </summary>
+    class TABLEITEM
+    {
+        [PrimaryKey, AutoIncrement, Column("_Id")]
+        public int id { get; set; }
+        [MaxLength(15)]
+        public int ItemID { get; set; }
+        [MaxLength(30)]
+        public string ItemName { get; set; }
+        [MaxLength(30)]
+        public string ItemCode { get; set; }
+        [MaxLength(15)]
+        public int cid { get; set; }
+        [MaxLength(15)]
+        public decimal Srate { get; set; }
+    }
+
+    class TABLECATEGORY
+    {
+        [PrimaryKey, AutoIncrement, Column("_Id")]
+        public int id { get; set; }
+        [MaxLength(15)]
+        public int CategoryID { get; set; }
+        [MaxLength(30)]
+        public string Category { get; set; }
+    }
+
+    /// <summary>
+    /// Tables of the restaurant, each with its price list and cost centre.
+    /// </summary>
+    class TABLETABLE
+    {
+        [PrimaryKey, AutoIncrement, Column("_Id")]
+        public int id { get; set; }
+        [MaxLength(15)]
+        public int TableId { get; set; }
+        [MaxLength(30)]
+        public string TableName { get; set; }
+        [MaxLength(15)]
+        public int PriceListID { get; set; }
+        [MaxLength(15)]
+        public int ccid { get; set; }
+    }
+
+    class TABLEWAITER
+    {
+        [PrimaryKey, AutoIncrement, Column("_Id")]
+        public int id { get; set; }
+        [MaxLength(15)]
+        public int EmpID { get; set; }
+        [MaxLength(30)]
+        public string Name { get; set; }
+    }
+
+    /// <summary>
+    /// The last company chosen on the registration screen.
+    /// </summary>
+    class TABLEMEMLAST
+    {
+        [PrimaryKey, AutoIncrement, Column("_Id")]
+        public int id { get; set; }
+        [MaxLength(30)]
+        public string company { get; set; }
+    }
+
+    class TABLESPLINSTRUCTION
+    {
+        [PrimaryKey, AutoIncrement, Column("_Id")]
+        public int id { get; set; }
+        [MaxLength(15)]
+        public int ID { get; set; }
+        [MaxLength(30)]
+        public string SplInstruction { get; set; }
+    }
+
+    /// <summary>
+    /// Item rates of each price list; PriceListID is the cloud's PLID.
+    /// </summary>
+    class TABLEPRICELIST
+    {
+        [PrimaryKey, AutoIncrement, Column("_Id")]
+        public int id { get; set; }
+        [MaxLength(15)]
+        public int PriceListID { get; set; }
+        [MaxLength(30)]
+        public string PriceList { get; set; }
+        [MaxLength(15)]
+        public decimal PLSrate { get; set; }
+        [MaxLength(15)]
+        public int ItemID { get; set; }
     }
 
 }

@@ -5,10 +5,8 @@ using System.Linq;
 
 using Android.App;
 using Android.Content;
-using Android.Content.PM;
 using Android.Net;
 using Android.OS;
-using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using Mono.Data.Sqlite;
