@@ -182,7 +182,7 @@ namespace EVSAVEL
                         string id = reader["InvDate"].ToString();
                         // The local store keeps a single InvDate, so it fills both the date and
                         // the time columns.
-                        sdata.Add(new griddata(reader["OrderNo"].ToString(), reader["TableName"].ToString(), reader["InvDate"].ToString(), reader["InvDate"].ToString(), reader["PLid"].ToString(), reader["tableID"].ToString(), reader["_Id"].ToString()));
+                        sdata.Add(new griddata(reader["OrderNo"].ToString(), reader["TableName"].ToString(), reader["InvDate"].ToString(), reader["InvDate"].ToString(), reader["PLid"].ToString(), reader["tableID"].ToString(), reader["OrderNo"].ToString()));
                     }
                     reader.Close();
                     reader.Dispose();

@@ -20,7 +20,7 @@ FROM tblOrder o JOIN tblOrderItem i ON i.InvID = o.InvID JOIN tblTable t ON t.Ta
 
 INSERT INTO tblUserMaster VALUES ('ADMIN', 'admin', 1, 1, 11, 'KOT-');
 INSERT INTO tblUserMaster VALUES ('RAVI', '49505152', 2, 2, 11, 'KOT-');
-INSERT INTO tblVchType VALUES (11, 'KOT', 'KOT', '1,2', 51);
+INSERT INTO tblVchType VALUES (11, 'KOT', 'KOT', '1', 51);
 INSERT INTO tblVchType VALUES (12, 'Sales', 'SI', '', 40);
 INSERT INTO tblCategories VALUES (1, 'Starters');
 INSERT INTO tblCategories VALUES (2, 'Main Course');
