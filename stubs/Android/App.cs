@@ -142,12 +142,6 @@ namespace Android.App
             }
 
             public AlertDialog Create() => dialog;
-
-            public AlertDialog Show()
-            {
-                dialog.Show();
-                return dialog;
-            }
         }
     }
 

@@ -87,12 +87,6 @@ namespace Android.Content
 
     public class DialogClickEventArgs : EventArgs
     {
-        public int Which { get; private set; }
-
-        public DialogClickEventArgs(int which)
-        {
-            Which = which;
-        }
     }
 
     public interface ISharedPreferencesEditor
@@ -190,10 +184,7 @@ namespace Android.Graphics
 {
     public struct Color
     {
-        public int Argb { get; private set; }
-
-        public static Color ParseColor(string colorString) =>
-            new Color { Argb = unchecked((int)(0xFF000000 | Convert.ToUInt32(colorString.TrimStart('#'), 16))) };
+        public static Color ParseColor(string colorString) => new Color();
     }
 }
 
@@ -205,11 +196,8 @@ namespace Android.Graphics.Drawables
 
     public class ColorDrawable : Drawable
     {
-        public Color Color { get; private set; }
-
         public ColorDrawable(Color color)
         {
-            Color = color;
         }
     }
 }
@@ -218,11 +206,5 @@ namespace Android.Text
 {
     public class TextChangedEventArgs : EventArgs
     {
-        public string Text { get; private set; }
-
-        public TextChangedEventArgs(string text)
-        {
-            Text = text;
-        }
     }
 }

@@ -181,7 +181,7 @@ namespace Android
                     if (button.Key == null)
                         throw new CommandError("no button " + rest);
                     DismissDialog(alert);
-                    button.Value?.Invoke(alert, new DialogClickEventArgs(alert.Buttons.IndexOf(button)));
+                    button.Value?.Invoke(alert, new DialogClickEventArgs());
                     break;
                 case "menu":
                     var menu = new Menu();

@@ -9,11 +9,10 @@ namespace Android.Views
 {
     public enum ViewStates { Visible = 0, Invisible = 4, Gone = 8 }
 
-    public enum SoftInput { StateUnspecified = 0, StateUnchanged = 1, StateHidden = 2, StateAlwaysHidden = 3, StateVisible = 4 }
+    public enum SoftInput { StateHidden = 2 }
 
     public class View : Java.Lang.Object
     {
-        public Context Context { get; private set; }
         public int Id { get; set; } = -1;
         public ViewStates Visibility { get; set; }
         public bool Enabled { get; set; } = true;
@@ -24,7 +23,6 @@ namespace Android.Views
 
         public View(Context context)
         {
-            Context = context;
         }
 
         public virtual bool PerformClick()
@@ -159,7 +157,7 @@ namespace Android.Widget
             set
             {
                 text = value ?? "";
-                TextChanged?.Invoke(this, new Android.Text.TextChangedEventArgs(text));
+                TextChanged?.Invoke(this, new Android.Text.TextChangedEventArgs());
             }
         }
     }
@@ -331,33 +329,25 @@ namespace Android.Widget
 
         public object GetItemAtPosition(int position) => adapter.GetItem(position);
 
-        internal void PerformItemClick(int position) => ItemClick?.Invoke(this, new ItemClickEventArgs(this, null, position, position));
+        internal void PerformItemClick(int position) => ItemClick?.Invoke(this, new ItemClickEventArgs(position));
 
         public class ItemClickEventArgs : EventArgs
         {
-            public View View { get; private set; }
             public int Position { get; private set; }
-            public long Id { get; private set; }
 
-            public ItemClickEventArgs(AdapterView parent, View view, int position, long id)
+            public ItemClickEventArgs(int position)
             {
-                View = view;
                 Position = position;
-                Id = id;
             }
         }
 
         public class ItemSelectedEventArgs : EventArgs
         {
-            public View View { get; private set; }
             public int Position { get; private set; }
-            public long Id { get; private set; }
 
-            public ItemSelectedEventArgs(AdapterView parent, View view, int position, long id)
+            public ItemSelectedEventArgs(int position)
             {
-                View = view;
                 Position = position;
-                Id = id;
             }
         }
     }
@@ -365,7 +355,7 @@ namespace Android.Widget
     public class Spinner : AdapterView
     {
         internal int Reported = -1;
-        public int SelectedItemPosition { get; private set; } = -1;
+        internal int SelectedItemPosition { get; private set; } = -1;
         public event EventHandler<ItemSelectedEventArgs> ItemSelected;
 
         public Spinner(Context context) : base(context)
@@ -392,7 +382,7 @@ namespace Android.Widget
             if (SelectedItemPosition < 0 || SelectedItemPosition == Reported)
                 return false;
             Reported = SelectedItemPosition;
-            ItemSelected?.Invoke(this, new ItemSelectedEventArgs(this, null, Reported, Reported));
+            ItemSelected?.Invoke(this, new ItemSelectedEventArgs(Reported));
             return true;
         }
     }
