@@ -430,13 +430,9 @@ namespace SqlServer
                 case 0x6D:
                     return v.Length == 4 ? BitConverter.ToSingle(v, 0) : BitConverter.ToDouble(v, 0);
                 case 0x6F:
-                    var date = new DateTime(1900, 1, 1).AddDays(BitConverter.ToInt32(v, 0));
-                    return v.Length == 8 ? date.AddMilliseconds(BitConverter.ToUInt32(v, 4) * 10 / 3.0) : date;
+                    return new DateTime(1900, 1, 1).AddDays(BitConverter.ToInt32(v, 0)).AddMilliseconds(BitConverter.ToUInt32(v, 4) * 10 / 3.0);
                 default:
-                    long n = 0;
-                    for (int i = v.Length - 1; i >= 0; i--)
-                        n = n << 8 | v[i];
-                    return v.Length == 1 ? n : v.Length == 2 ? (short)n : v.Length == 4 ? (int)n : n;
+                    return v.Length == 8 ? BitConverter.ToInt64(v, 0) : v.Length == 4 ? BitConverter.ToInt32(v, 0) : v.Length == 2 ? BitConverter.ToInt16(v, 0) : v[0];
             }
         }
     }
