@@ -58,17 +58,14 @@ namespace EVSAVEL
 
             var adapter1 = new spinnerAdapter(this, Resource.Layout.listItem, obj.getchair());
             chair.Adapter = adapter1;
-            // Default selection is position 2, overridden below when a stored ChairID matches a
-            // name; this needs at least three chairs or SetSelection is ignored.
+            // Default selection is position 2, overridden below when a stored ChairID matches an
+            // Id; this needs at least three chairs or SetSelection is ignored.
             chair.SetSelection(2);
             if (sqconnection.ChairID != null)
             {
                 for (int i = 0; i < obj.cdata.Count; i++)
                 {
-                    string data = obj.cdata.ElementAt(i).Name.ToString();
-                    // ChairID is compared against Name here but set from Id in Chair_ItemSelected,
-                    // so a stored value restores the chair only where an entry's Id and Name text
-                    // agree.
+                    string data = obj.cdata.ElementAt(i).Id.ToString();
                     if (sqconnection.ChairID == data)
                     {
                         chair.SetSelection(i);

@@ -690,6 +690,9 @@ namespace EVSAVEL
                 else
                 {
                     Toast.MakeText(this, "Please add Items and save", ToastLength.Long).Show();
+                    trans.Rollback();
+                    trans.Dispose();
+                    connection.Close();
                 }
              }
            

@@ -153,10 +153,12 @@ namespace EVSAVEL.Tests
             using (var app = new App())
             {
                 app.LogIn();
-                app.Do("tap txtnewkot", "pick Table 1", "pick List 0", "pick lstgridview 0", "tap btnplus", "tap btnplus", "tap btnminus",
+                app.Do("tap txtnewkot", "pick Table 1", "pick Chair 0", "pick List 0", "pick lstgridview 0", "tap btnplus", "tap btnplus", "tap btnminus",
                     "check splListView2 1", "tap btnaddInstruction", "type txtspecialinstruction hot", "tap btnUpdateCart");
                 Assert.Equal(new[] { "Paneer Tikka|180|2|1|1|Less spicy,hot" }, app.Local("select ItemName, Rate, qty, TableID, InstructionID, Instruction from TABLETEMP"));
-                Assert.Contains("toast: Item is already added", app.Do("pick lstgridview 0", "type txtqty 2", "tap btnUpdateCart"));
+                Assert.Contains("Chair: *Admin | Ravi | Anu", app.Do("back"));
+                Assert.Contains("  0: 1 | Paneer Tikka_1 | 2 | 180 | 360", app.Do("pick List 0", "tap btnview"));
+                Assert.Contains("toast: Item is already added", app.Do("tap btnAdd", "pick List 0", "pick lstgridview 0", "type txtqty 2", "tap btnUpdateCart"));
                 Assert.Contains("toast: Please Atleast One Quantity", app.Do("pick lstgridview 1", "type txtqty 0", "tap btnUpdateCart"));
                 Assert.Contains("toast: Please Atleast One Quantity", app.Do("pick lstgridview 1", "type txtqty ", "tap btnUpdateCart"));
                 Assert.Single(app.Local("select * from TABLETEMP"));
@@ -187,6 +189,8 @@ namespace EVSAVEL.Tests
             using (var app = new App())
             {
                 app.LogIn();
+                Assert.Contains("toast: Please add Items and save", app.Do("tap txtnewkot", "pick List 0", "tap btnview", "tap btnSave"));
+                app.Do("back", "up");
                 app.SaveOrder(1, 0, 0, 2);
                 Assert.Equal(new[] { "KOT-1|1|1|2|360" }, app.Query("SAMPLEKOT", "select InvNo, SortNumber, TableID, SalesmanID, NetAmount from tblOrder"));
                 Assert.Empty(app.Local("select ItemName from TABLETEMP union all select InvNo from TABLEORDER"));
@@ -195,7 +199,6 @@ namespace EVSAVEL.Tests
                 Assert.Equal(new[] { "KOT-2|2|2|90" }, app.Local("select InvNo, AutoNum, TableID, BillAmt from TABLEORDER"));
                 Assert.Equal(new[] { "KOT-2|2|Veg Soup|1|90" }, app.Local("select InvNo, InvID, ItemName, Qty, Rate from TABLEORDERITEM"));
                 Assert.Contains("txtOrder: KOT-3", app.Do("tap txtnewkot", "pick List 0", "tap btnview"));
-                Assert.Contains("toast: Please add Items and save", app.Do("tap btnSave"));
             }
         }
 
