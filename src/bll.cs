@@ -15,6 +15,11 @@ namespace EVSAVEL
         {
             return value == null ? null : value.Replace("'", "''");
         }
+        // The parameters @p0, @p1, ... for a comma-separated list of values, bound by read3 in that order.
+        private static string inlist(string list)
+        {
+            return string.Join(",", list.Split(',').Select((value, i) => "@p" + i));
+        }
         public SqlDataReader viewcompany(string id,string cloud)
         {
             return read("SELECT distinct companyid,COMPANYCODE,COMPANYNAME FROM TBLCOMPANY WHERE  CLIENTId='" + esc(id) + "' and applicationid=44",cloud);
@@ -79,19 +84,19 @@ namespace EVSAVEL
 
         public SqlDataReader viewcustomerupdate(string cloud, string code,string lid)
         {
-            return read3("select LID,LName,Address,Phone from tblLedger where GroupName='CUSTOMER' and Lid not in("+lid+")  order by LName", cloud, code);
+            return read3("select LID,LName,Address,Phone from tblLedger where GroupName='CUSTOMER' and Lid not in(" + inlist(lid) + ")  order by LName", cloud, code, lid.Split(','));
         }
         public SqlDataReader viewcategoryupdate(string cloud, string code, string cid)
         {
-            return read3("select CategoryID,Category from tblCategories where CategoryID not in(" + cid + ")  order by LName", cloud, code);
+            return read3("select CategoryID,Category from tblCategories where CategoryID not in(" + inlist(cid) + ")  order by Category", cloud, code, cid.Split(','));
         }
         public SqlDataReader viewitemupdate(string cloud, string code, string itemid)
         {
-            return read3("select ItemID,ItemName,ItemCode,CategoryID,Srate from tblItemMaster where ItemID not in(" + itemid + ") ", cloud, code);
+            return read3("select ItemID,ItemName,ItemCode,CategoryID,Srate from tblItemMaster where ItemID not in(" + inlist(itemid) + ") ", cloud, code, itemid.Split(','));
         }
         public SqlDataReader viewuserupdate(string cloud, string code, string uname)
         {
-            return read3("select UserName,pwd,GroupID from tblUserMaster where UserName not in(" + uname + ")", cloud, code);
+            return read3("select UserName,pwd,GroupID from tblUserMaster where UserName not in(" + inlist(uname) + ")", cloud, code, uname.Split(','));
         }
         public SqlDataReader viewcategory(string cloud, string code)
         {
@@ -113,7 +118,7 @@ namespace EVSAVEL
         
         public SqlDataReader viewcustomerdetails(string cloud, string code,string lid)
         {
-            return read3("select LName,Address,Phone from tblLedger where GroupName='CUSTOMER' and LID=" + lid + " order by LName", cloud, code);
+            return read3("select LName,Address,Phone from tblLedger where GroupName='CUSTOMER' and LID=@p0 order by LName", cloud, code, lid);
 
         }   
 
@@ -122,17 +127,17 @@ namespace EVSAVEL
             SqlDataReader sr;
             if (search == "0")
             {
-                sr = read3("select ItemID,ItemCode,ItemName,Srate from tblItemMaster where CategoryID=" + id+"", cloud, code);
+                sr = read3("select ItemID,ItemCode,ItemName,Srate from tblItemMaster where CategoryID=@p0", cloud, code, id);
             }
             else
             {
-                sr = read3("select ItemID,ItemCode,ItemName,Srate from tblItemMaster where CategoryID=" + id + " and ItemName like '%"+esc(name)+"%'", cloud, code);
+                sr = read3("select ItemID,ItemCode,ItemName,Srate from tblItemMaster where CategoryID=@p0 and ItemName like '%"+esc(name)+"%'", cloud, code, id);
             }
             return sr;
         }
         public SqlDataReader viewrate(string cloud, string code, string name)
         {
-            return read3("select Srate from tblItemMaster where ItemId="+name+"", cloud, code);
+            return read3("select Srate from tblItemMaster where ItemId=@p0", cloud, code, name);
         }
 
         public int sync(string itemid, string rate, string qty, string status,string orderno,string TID,string CID,string WID,string VchID,string username,string date,string InstructionId,string InvNumber,string cloud,string database)
@@ -155,7 +160,7 @@ namespace EVSAVEL
         }
         public SqlDataReader viewvworders1(string cloud, string code,string waiterID)
         {
-            return read3("select * from vwOrders where WaiterID=" + waiterID + "",cloud, code);
+            return read3("select * from vwOrders where WaiterID=@p0",cloud, code, waiterID);
         }
         public SqlDataReader viewvworderstatus(string cloud, string code, string orderno)
         {
@@ -163,7 +168,7 @@ namespace EVSAVEL
         }
         public SqlDataReader viewvworders(string cloud, string code, string waiterID,string tablename,string chairid,string OrderNo)
         {
-            return read3("select * from vwOrders where WaiterID=" + waiterID + " and tablename='"+esc(tablename)+"' and orderno='"+esc(OrderNo)+"'", cloud, code);
+            return read3("select * from vwOrders where WaiterID=@p0 and tablename='"+esc(tablename)+"' and orderno='"+esc(OrderNo)+"'", cloud, code, waiterID);
         }
         public SqlDataReader syncstatusview1(string cloud, string code)
         {

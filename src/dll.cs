@@ -13,29 +13,52 @@ namespace EVSAVEL
             SqlCommand cmd = new SqlCommand(s);
             cmd.Connection = con;
             con.Open();
-            return cmd.ExecuteReader(CommandBehavior.CloseConnection);
+            try
+            {
+                return cmd.ExecuteReader(CommandBehavior.CloseConnection);
+            }
+            catch
+            {
+                con.Close();
+                throw;
+            }
         }
         public DataTable read1(string s, string cloud)
         {
-            SqlConnection con = new SqlConnection("Data Source=" + cloud + ";Initial Catalog=RALNEZOStartup;User ID=sa;Password=YOUR_DB_PASSWORD");
-            SqlCommand cmd = new SqlCommand(s);
+            using (SqlConnection con = new SqlConnection("Data Source=" + cloud + ";Initial Catalog=RALNEZOStartup;User ID=sa;Password=YOUR_DB_PASSWORD"))
+            {
+                SqlCommand cmd = new SqlCommand(s);
 
-            cmd.Connection = con;
-            con.Open();
-            SqlDataAdapter da = new SqlDataAdapter(cmd);
-            DataTable table = new DataTable();
-            da.Fill(table);
-            cmd.Connection.Close();
-            con.Close();
-            return table;
+                cmd.Connection = con;
+                con.Open();
+                SqlDataAdapter da = new SqlDataAdapter(cmd);
+                DataTable table = new DataTable();
+                da.Fill(table);
+                cmd.Connection.Close();
+                con.Close();
+                return table;
+            }
         }
-        public SqlDataReader read3(string s, string cloud, string database)
+        public SqlDataReader read3(string s, string cloud, string database, params string[] values)
         {
             SqlConnection con = new SqlConnection("Data Source=" + cloud + ";Initial Catalog=" + database + ";User ID=sa;Password=YOUR_DB_PASSWORD");
             SqlCommand cmd = new SqlCommand(s);
             cmd.Connection = con;
+            // values are bound in order as @p0, @p1, ...
+            for (int i = 0; i < values.Length; i++)
+            {
+                cmd.Parameters.AddWithValue("@p" + i, values[i]);
+            }
             con.Open();
-            return cmd.ExecuteReader(CommandBehavior.CloseConnection);
+            try
+            {
+                return cmd.ExecuteReader(CommandBehavior.CloseConnection);
+            }
+            catch
+            {
+                con.Close();
+                throw;
+            }
         }
         public SqlDataReader read4(string s)
         {
@@ -43,39 +66,51 @@ namespace EVSAVEL
             SqlCommand cmd = new SqlCommand(s);
             cmd.Connection = con;
             con.Open();
-            return cmd.ExecuteReader(CommandBehavior.CloseConnection);
+            try
+            {
+                return cmd.ExecuteReader(CommandBehavior.CloseConnection);
+            }
+            catch
+            {
+                con.Close();
+                throw;
+            }
         }
         public int insert(string spname, string[] param, string[] values, string cloud, string database)
         {
-            SqlConnection con = new SqlConnection("Data Source=" + cloud + ";Initial Catalog=" + database + ";User ID=sa;Password=YOUR_DB_PASSWORD");
-            SqlCommand cmd = new SqlCommand(spname);
-            cmd.Connection = con;
-            con.Open();
-            cmd.CommandType = CommandType.StoredProcedure;
-            for (int i = 0; i < param.Length; i++)
+            using (SqlConnection con = new SqlConnection("Data Source=" + cloud + ";Initial Catalog=" + database + ";User ID=sa;Password=YOUR_DB_PASSWORD"))
             {
-                cmd.Parameters.AddWithValue(param[i], values[i]);
+                SqlCommand cmd = new SqlCommand(spname);
+                cmd.Connection = con;
+                con.Open();
+                cmd.CommandType = CommandType.StoredProcedure;
+                for (int i = 0; i < param.Length; i++)
+                {
+                    cmd.Parameters.AddWithValue(param[i], values[i]);
+                }
+                int s = Convert.ToInt32(cmd.ExecuteScalar());
+                cmd.Connection.Close();
+                con.Close();
+                return s;
             }
-            int s = Convert.ToInt32(cmd.ExecuteScalar());
-            cmd.Connection.Close();
-            con.Close();
-            return s;
         }
         public int insert1(string spname, string[] param, string[] values)
         {
-            SqlConnection con = new SqlConnection(str);
-            SqlCommand cmd = new SqlCommand(spname);
-            cmd.Connection = con;
-            con.Open();
-            cmd.CommandType = CommandType.StoredProcedure;
-            for (int i = 0; i < param.Length; i++)
+            using (SqlConnection con = new SqlConnection(str))
             {
-                cmd.Parameters.AddWithValue(param[i], values[i]);
+                SqlCommand cmd = new SqlCommand(spname);
+                cmd.Connection = con;
+                con.Open();
+                cmd.CommandType = CommandType.StoredProcedure;
+                for (int i = 0; i < param.Length; i++)
+                {
+                    cmd.Parameters.AddWithValue(param[i], values[i]);
+                }
+                int s = Convert.ToInt32(cmd.ExecuteScalar());
+                cmd.Connection.Close();
+                con.Close();
+                return s;
             }
-            int s = Convert.ToInt32(cmd.ExecuteScalar());
-            cmd.Connection.Close();
-            con.Close();
-            return s;
         }
         public SqlDataReader dataread(string spname)
         {
@@ -84,7 +119,15 @@ namespace EVSAVEL
             SqlCommand cmd = new SqlCommand(spname);
             cmd.Connection = con;
             con.Open();
-            return cmd.ExecuteReader(CommandBehavior.CloseConnection);
+            try
+            {
+                return cmd.ExecuteReader(CommandBehavior.CloseConnection);
+            }
+            catch
+            {
+                con.Close();
+                throw;
+            }
 
         }
     }

@@ -174,7 +174,8 @@ namespace EVSAVEL
             {
                 try
                 {
-                    if (uname.Text == "support" && pwd.Text == "YOUR_SUPPORT_PASSWORD")
+                    // The support login is open only where the KOTSUPPORTPASSWORD setting gives its password.
+                    if (uname.Text == "support" && pwd.Text == Environment.GetEnvironmentVariable("KOTSUPPORTPASSWORD"))
                     {
                         Intent i = new Intent(this, typeof(orderheadingactivity));
                         sqconnection.UserName = uname.Text.ToString();
@@ -194,6 +195,7 @@ namespace EVSAVEL
                         {
                             Intent i = new Intent(this, typeof(orderheadingactivity));
                             sqconnection.UserName = uname.Text.ToString();
+                            z = "";
                             if (pwd.Text.ToString() == "admin")
                                 z = "admin";
                             else
@@ -219,7 +221,7 @@ namespace EVSAVEL
                                     string uname1 = uname.Text.ToString();
                                     string pwd1 = pwd.Text.ToString();
                                     pref.Edit().PutString("uname", uname1).Commit();
-                                    pref.Edit().PutString("password", pwd1).Commit();
+                                    pref.Edit().PutString("password", chkrmember.Checked ? pwd1 : "").Commit();
 
                                     if (chkrmember.Checked == true)
                                     {
@@ -240,7 +242,6 @@ namespace EVSAVEL
                                         Finish();
                                         StartActivity(i);
                                         username = false;
-                                        sqconnection.privilage = "";
                                     }
                                     else
                                     {
@@ -263,6 +264,11 @@ namespace EVSAVEL
                 {
 
                     var message = eg.Message;
+                    if (connection != null)
+                    {
+                        connection.Close();
+                    }
+                    Toast.MakeText(this, message, ToastLength.Long).Show();
                 }
                 if (username)
                 {

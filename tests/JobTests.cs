@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using Xunit;
 
 namespace EVSAVEL.Tests
@@ -66,6 +68,13 @@ namespace EVSAVEL.Tests
                 app.LogIn("ravi", "4321");
                 Assert.Contains("== loginactivity ==", app.Screen);
                 Assert.Contains("toast: Check Username and password", app.Screen);
+                Assert.Contains("toast: Check Username and password", app.LogIn("support", "YOUR_SUPPORT_PASSWORD"));
+                app.Local("alter table TABLEUSER rename to TABLEUSERGONE");
+                Assert.Contains("no such table: TABLEUSER", app.LogIn("ravi", "1234"));
+                app.Local("alter table TABLEUSERGONE rename to TABLEUSER");
+                Assert.Contains("KOTCONNECT (ravi)", app.LogIn("ravi", "1234"));
+                Assert.DoesNotContain("password=1234", File.ReadAllText(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "shared_prefs.txt")));
+                app.Launch();
                 app.Do("tap radiocms");
                 Assert.Contains("txtKOTActionBarHeading: KOTCONNECT (ravi)", app.LogIn("ravi", "1234"));
                 Assert.Contains("txtun: ravi\ntxtpwd: 1234\nradiocms: [x] Remember me", app.Launch());
