@@ -87,7 +87,7 @@ namespace EVSAVEL
 
 
             // This handler and ok_Click are both attached to the same button, so one tap runs
-            // both. Keep that in mind before changing either one.
+            // both; ok_Click does its work only when all three fields are filled.
             ok.Click += delegate
             {
                 var intent = new Android.Content.Intent(this, typeof(loginactivity));
@@ -95,10 +95,11 @@ namespace EVSAVEL
                 {
                     var v = obj.countcompany(txtclientid.Text, txtcloudname.Text);
                     v.Read();
-                    // Convert.ToInt16 throws for an id above 32767 or for text that is not a
-                    // number, and the catch below shows that message in a toast. Read() is not
-                    // checked, so an empty result also ends up in the catch.
-                    i = Convert.ToInt16(v["id"].ToString());
+                    // Convert.ToInt32 throws for text that is not a number, and the catch below
+                    // shows that message in a toast. Read() is not checked, so an empty result
+                    // also ends up in the catch.
+                    i = Convert.ToInt32(v["id"].ToString());
+                    v.Close();
                     // When all three fields are filled, this branch does nothing and the work is
                     // left to ok_Click. The registered path below runs only when at least one
                     // field is blank.
@@ -128,9 +129,7 @@ namespace EVSAVEL
                             else
                             {
                                 string state = "update";
-                                // The format uses hh, a 12-hour clock with no AM/PM, so 13:05 and
-                                // 01:05 are stored as the same text.
-                                string date = System.DateTime.Now.ToString("dd-MMM-yyyy hh:mm:ss");
+                                string date = System.DateTime.Now.ToString("dd-MMM-yyyy HH:mm:ss");
 
                                 obj.insertimei(txtclientid.Text, telephonyDeviceID.ToString(), date.ToString(),
                                     "", "", state.ToString());
@@ -148,6 +147,7 @@ namespace EVSAVEL
                             }
 
                         }
+                        existimei.Close();
                     }
                     else
                     {
@@ -180,6 +180,11 @@ namespace EVSAVEL
         /// </summary>
         async void ok_Click(object sender, EventArgs e)
         {
+            // A blank field is the registered path of the handler above, which only forwards.
+            if (txtcloudname.Text == "" || txtclientid.Text == "" || txtmobile.Text == "")
+            {
+                return;
+            }
             try
             {
 
@@ -237,8 +242,8 @@ namespace EVSAVEL
 
 
 
-                // sync() catches its own exceptions, so the code below runs even if the download
-                // failed partway through.
+                // sync() passes a failed download on to the catch below, so the login screen
+                // opens only after a complete download.
                 await sync();
                 progressDialog.Dismiss();
                 var intent = new Android.Content.Intent(this, typeof(loginactivity));
@@ -286,8 +291,8 @@ namespace EVSAVEL
 
                 // The spinner position is used as an index into obj1.sdata. The adapter's list
                 // must come from the same getCompanyList call that filled sdata, or the position
-                // points at the wrong company. Convert.ToInt16 limits company ids to 32767.
-                companyid = Convert.ToInt16(obj1.sdata.ElementAt(e.Position).Id.ToString());
+                // points at the wrong company.
+                companyid = Convert.ToInt32(obj1.sdata.ElementAt(e.Position).Id.ToString());
 
 
                 companyname = obj1.sdata.ElementAt(e.Position).Name.ToString();
@@ -360,7 +365,7 @@ namespace EVSAVEL
         {
             try
             {
-                // Any exception here is swallowed, and id, name and mobile are then left unset.
+                // Any exception here is passed on, so id, name and mobile are never left unset.
                 obj1.save1(txtmobile.Text.ToString(), txtcloudname.Text.ToString(), txtclientid.Text.ToString(), spinner.SelectedItem.ToString());
                 online();
                 id = txtclientid.Text;
@@ -370,6 +375,7 @@ namespace EVSAVEL
             catch (System.Exception ex)
             {
                 string s = ex.Message;
+                throw;
             }
 
 
@@ -382,7 +388,7 @@ namespace EVSAVEL
             // The mobile number text is what gets recorded as the "imei".
             telephonyDeviceID = txtmobile.Text;
             string state = "insert";
-            string date = System.DateTime.Now.ToString("dd-MMM-yyyy hh:mm:ss");
+            string date = System.DateTime.Now.ToString("dd-MMM-yyyy HH:mm:ss");
             // The first registration writes one "insert" record remotely and one locally. A re-run
             // with update == 1 writes neither.
             if (update != 1)
@@ -405,6 +411,8 @@ namespace EVSAVEL
                 cmd.Parameters.AddWithValue("@status", state.ToString());
 
                 cmd.ExecuteNonQuery();
+                cmd.Dispose();
+                connection.Close();
 
             }
         }
@@ -502,8 +510,8 @@ namespace EVSAVEL
                 catch (System.Exception e)
 
                 {
-                    // Toast from a background thread. The error is not passed back to ok_Click.
-                    Toast.MakeText(this, e.Message, ToastLength.Long).Show();
+                    // The error is passed back to ok_Click, which shows it on the UI thread.
+                    throw;
                 }
             });
 

@@ -32,6 +32,16 @@ namespace EVSAVEL.Tests
                     + " (select count(*) from TABLESPLINSTRUCTION), (select count(*) from TABLEPRICELIST), (select count(*) from TABLEMEMLAST)"));
                 Assert.Equal(new[] { "1001|9876543210|9876543210|SAMPLEKOT|insert" }, app.Local("select clientid, imei, mobile, company, status from TABLEIMEI"));
                 Assert.Equal(new[] { "1001|9876543210|SAMPLEKOT|insert|0" }, app.Query("DCSONLINE", "select CLIENTID, IMEI, EMAIL, STATUS, BLNBlocked from tblErpConnectRegn"));
+                app.Query("SAMPLEKOT", "alter table tblPriceList rename to tblPriceListGone");
+                app.Do("menu ChangeCompany", "tap select1", "tap Ok");
+                Assert.Contains("== MainActivity ==", app.Screen);
+                Assert.Contains("toast: Invalid object name 'tblPriceList'.", app.Screen);
+                app.Query("SAMPLEKOT", "alter table tblPriceListGone rename to tblPriceList");
+                Environment.SetEnvironmentVariable("DCSONLINE", "Data Source=" + app.Cloud + ";Initial Catalog=RALNEZOStartup;User ID=sa;Password=x");
+                app.Launch();
+                app.Do("menu ChangeCompany", "tap select1", "tap Ok");
+                Assert.Contains("== MainActivity ==", app.Screen);
+                Assert.Contains("toast: Could not find stored procedure 'sp_inserterpconnect'.", app.Screen);
             }
         }
 
@@ -57,6 +67,8 @@ namespace EVSAVEL.Tests
                 Assert.Contains("== MainActivity ==\ntxtcloudname1: " + app.Cloud + "\ntxtclientid1: 1001\ntxtmobile1: 9876543210\nselect1: [Select]", app.Screen);
                 Assert.Contains("== loginactivity ==", app.Do("tap select1", "tap Ok"));
                 Assert.Single(app.Local("select * from TABLELOGIN"));
+                Assert.Contains("== loginactivity ==", app.Do("menu ChangeCompany", "type txtmobile1 ", "tap select1", "tap Ok"));
+                Assert.Equal(new[] { "9876543210" }, app.Local("select mobile from TABLELOGIN"));
             }
         }
 
