@@ -106,7 +106,9 @@ namespace EVSAVEL
         private void btnplus_Click(object sender, EventArgs e)
         {
 
-            int tr = Convert.ToInt16(txtqty.Text);
+            // A blank quantity counts as 0.
+            int tr;
+            int.TryParse(txtqty.Text, out tr);
             tr = tr + 1;
             txtqty.Text = tr.ToString();
 
@@ -115,8 +117,12 @@ namespace EVSAVEL
         //....................minus button................
         private void btnminus_Click(object sender, EventArgs e)
         {
-            int tr = Convert.ToInt16(txtqty.Text);
-            tr = tr - 1;
+            int tr;
+            int.TryParse(txtqty.Text, out tr);
+            if (tr > 1)
+            {
+                tr = tr - 1;
+            }
 
             txtqty.Text = tr.ToString();
         }
@@ -192,13 +198,17 @@ namespace EVSAVEL
         private void btnUpdateCart_Click(object sender, EventArgs e)
         {
 
-            datatable();
+            // The screen stays for a quantity to be corrected or a failed save.
+            if (!datatable())
+            {
+                return;
+            }
             var intent = new Intent(this, typeof(columnarsalereportactivity));
             Finish();
             StartActivity(intent);
         }
 
-        public void datatable()
+        public bool datatable()
         {
             int t = 0;
             try
@@ -219,12 +229,13 @@ namespace EVSAVEL
                 if ((txtqty.Text == "") || (txtqty.Text=="0"))
                 {
                     Toast.MakeText(this, "Please Atleast One Quantity", ToastLength.Long).Show();
-                    return;
+                    return false;
 
                 }
                
                 string csd="";
-                cmd1.CommandText = "select ItemName,qty from  TABLETEMP  where ItemId=" + k +"  and TableID=" + sqconnection.tableID;
+                cmd1.CommandText = "select ItemName,qty from  TABLETEMP  where ItemId=" + k +"  and TableID=" + sqconnection.tableID + " and ChairID=@ChairID";
+                cmd1.Parameters.AddWithValue("@ChairID", Convert.ToString(sqconnection.ChairID));
                 var rdr = cmd1.ExecuteReader();
                 if (rdr.HasRows == true)
                 {
@@ -236,13 +247,14 @@ namespace EVSAVEL
                     cmd1.Connection.Dispose();
                     t = 1;
                 }
+                rdr.Dispose();
 
                 if (t == 1)
                 {
                     if (csd == txtqty.Text.ToString())
                     {
                         Toast.MakeText(this, "Item is already added", ToastLength.Long).Show();
-                        return;
+                        return true;
                     }
                     if (connection != null)
                     {
@@ -254,8 +266,9 @@ namespace EVSAVEL
                         connection.Open();
                     }
                     var cmd = new SqliteCommand(connection);
-                    cmd.CommandText = "update TABLETEMP set qty = @qty where ItemId = "+k+" and TableID = "+sqconnection.tableID;
+                    cmd.CommandText = "update TABLETEMP set qty = @qty where ItemId = "+k+" and TableID = "+sqconnection.tableID + " and ChairID=@ChairID";
                     cmd.Parameters.AddWithValue("@qty", txtqty.Text);
+                    cmd.Parameters.AddWithValue("@ChairID", Convert.ToString(sqconnection.ChairID));
                     cmd.ExecuteNonQuery();
                     cmd.Connection.Close();
                     cmd.Connection.Dispose();
@@ -326,6 +339,7 @@ namespace EVSAVEL
 
 
                 txtqty.Text = "";
+                return true;
 
             }
             catch (Exception DDD)
@@ -333,6 +347,7 @@ namespace EVSAVEL
                 connection.Close();
                 string s = DDD.Message;
                 Toast.MakeText(this, s.ToString(), ToastLength.Long).Show();
+                return false;
             }
         }
         public void deleteitem(string itemaname)
@@ -351,6 +366,7 @@ namespace EVSAVEL
                 System.IO.File.Exists(dbPath);
                 connection = new SqliteConnection("Data Source=" + dbPath);
                 db.Table<TABLETEMP>();
+                db.Close();
 
                 // Checking for tablename
                 using (var cmd1 = connection.CreateCommand())
@@ -368,10 +384,11 @@ namespace EVSAVEL
                     connection.Open();
                    int k = Convert.ToInt16(ItemID.ToString().ToString());
 
-                    cmd.CommandText = "delete from TABLETEMP where ItemId=" + k + " and TableID="+sqconnection.tableID; 
+                    cmd.CommandText = "delete from TABLETEMP where ItemId=" + k + " and TableID="+sqconnection.tableID + " and ChairID=@ChairID";
+                    cmd.Parameters.AddWithValue("@ChairID", Convert.ToString(sqconnection.ChairID));
                     CartViewModels.Clear();
 
-                    var sr = cmd.ExecuteReader();
+                    cmd.ExecuteNonQuery();
 
                 }
                 connection.Close();
@@ -380,6 +397,7 @@ namespace EVSAVEL
             catch (Exception ex)
             {
                 string eex = ex.Message;
+                Toast.MakeText(this, eex, ToastLength.Long).Show();
             }
 
         }

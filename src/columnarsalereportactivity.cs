@@ -166,6 +166,7 @@ namespace EVSAVEL
                         else
                             pricelist = false;
                     }
+                    name.Close();
                     command.Dispose();
                 }
                 connection.Close();
@@ -184,6 +185,7 @@ namespace EVSAVEL
                         sqconnection.mVoucherCategoryIDS = name["SubWindowCategoryIDs"].ToString();
 
                     }
+                    name.Close();
                     command.Dispose();
                 }
                 connection.Close();
@@ -196,16 +198,22 @@ namespace EVSAVEL
                         {
                             if (sqconnection.mVoucherCategoryIDS != "")
                             {
-                                command.Parameters.AddWithValue("@categoryids", sqconnection.mVoucherCategoryIDS);
+                                // One parameter for each of the voucher's category ids.
+                                string[] categoryids = sqconnection.mVoucherCategoryIDS.Split(',');
+                                for (int c = 0; c < categoryids.Length; c++)
+                                {
+                                    command.Parameters.AddWithValue("@categoryid" + c, categoryids[c]);
+                                }
+                                string categoryidlist = string.Join(",", categoryids.Select((id, c) => "@categoryid" + c));
                                 if (search == true)
                                 {
-                                    command.CommandText = "select ItemName,ItemCode,TABLEITEM.ItemID as ItemID,TABLEPRICELIST.PLSrate as Srate from TABLEITEM inner join TABLEPRICELIST on TABLEITEM.ItemID=TABLEPRICELIST.ItemID where cid=" + sqconnection.categoryID + "  and ItemName like '%' || @search || '%' and PriceListID=" + System.Convert.ToInt16(plid.ToString()) + " and cid in(@categoryids) order by ItemName";
+                                    command.CommandText = "select ItemName,ItemCode,TABLEITEM.ItemID as ItemID,TABLEPRICELIST.PLSrate as Srate from TABLEITEM inner join TABLEPRICELIST on TABLEITEM.ItemID=TABLEPRICELIST.ItemID where cid=" + sqconnection.categoryID + "  and ItemName like '%' || @search || '%' and PriceListID=" + System.Convert.ToInt16(plid.ToString()) + " and cid in(" + categoryidlist + ") order by ItemName";
 
                                 }
                                 else
                                 {
                                     command.CommandText = "";
-                                    command.CommandText = "select ItemName,ItemCode,TABLEITEM.ItemID as ItemID,TABLEPRICELIST.PLSrate as Srate from TABLEITEM inner join TABLEPRICELIST on TABLEITEM.ItemID=TABLEPRICELIST.ItemID where cid=" + sqconnection.categoryID + " and PriceListID=" + System.Convert.ToInt16(plid.ToString()) + " and cid in(@categoryids) order by ItemName";
+                                    command.CommandText = "select ItemName,ItemCode,TABLEITEM.ItemID as ItemID,TABLEPRICELIST.PLSrate as Srate from TABLEITEM inner join TABLEPRICELIST on TABLEITEM.ItemID=TABLEPRICELIST.ItemID where cid=" + sqconnection.categoryID + " and PriceListID=" + System.Convert.ToInt16(plid.ToString()) + " and cid in(" + categoryidlist + ") order by ItemName";
 
                                 }
                             }
@@ -229,7 +237,7 @@ namespace EVSAVEL
 
                             if (search == true)
                             {
-                                command.CommandText = "SELECT ItemName,ItemCode,ItemID,Srate from TABLEITEM where cid=" + sqconnection.categoryID + "  and ItemName like '%' || @search || '%' or ItemCode like '%' || @search || '%' order by ItemName";
+                                command.CommandText = "SELECT ItemName,ItemCode,ItemID,Srate from TABLEITEM where cid=" + sqconnection.categoryID + "  and (ItemName like '%' || @search || '%' or ItemCode like '%' || @search || '%') order by ItemName";
 
                             }
                             else
@@ -298,6 +306,7 @@ namespace EVSAVEL
 
                         }
                     }
+                    items.Close();
                     command.Dispose();
                 }
                 connection.Close();
@@ -306,7 +315,8 @@ namespace EVSAVEL
             catch (Exception e)
             {
                 var message = e.Message;
-
+                connection.Close();
+                Toast.MakeText(this, message, ToastLength.Long).Show();
             }
             return SuperAwesomeModels;
 

@@ -41,6 +41,22 @@ namespace EVSAVEL
         }
 
         /// <summary>
+        /// The two layouts are two view types, so a recycled convertView always has its row's layout.
+        /// </summary>
+        public override int ViewTypeCount
+        {
+            get
+            {
+                return 2;
+            }
+        }
+
+        public override int GetItemViewType(int position)
+        {
+            return SuperAwesomeModels[position].PLID == "c" ? 1 : 0;
+        }
+
+        /// <summary>
         /// Both layouts must define picker_title, picker_todo and tax, or FindViewById returns null
         /// and the assignment throws.
         /// </summary>
@@ -50,8 +66,8 @@ namespace EVSAVEL
             if (view == null)
             {
                 LayoutInflater viewInflater = (LayoutInflater)Context.GetSystemService(Context.LayoutInflaterService);
-                // The layout is chosen only when inflating a new view. A recycled convertView
-                // keeps whichever layout it was first inflated with, whatever this row's PLID is.
+                // The layout is chosen only when inflating a new view; a recycled convertView
+                // comes from a row of the same view type, so it has this row's layout.
                 if (SuperAwesomeModels[position].PLID == "c")
                     view = viewInflater.Inflate(Resource.Layout.pickerTaxactiveLayout, parent, false);
                 else

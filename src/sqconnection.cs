@@ -459,7 +459,7 @@ namespace EVSAVEL
             {
                 foreach (var order in db.Table<TABLEORDER>().ToList())
                 {
-                    string date = Convert.ToDateTime(order.InvDate).ToString("dd-MMM-yyyy hh:mm:ss");
+                    string date = Convert.ToDateTime(order.InvDate).ToString("dd-MMM-yyyy HH:mm:ss");
                     foreach (var line in db.Table<TABLEORDERITEM>().Where(l => l.InvID == order.id).ToList())
                     {
                         obj.sync(line.ItemId.ToString(), line.Rate.ToString(), line.Qty.ToString(), "0", order.AutoNum.ToString(), order.TableID.ToString(),

@@ -173,6 +173,7 @@ namespace EVSAVEL
                             Toast.MakeText(this, "Processed", ToastLength.Long).Show();
                         }
                     }
+                    slde.Close();
                 }
                 else
                 {
@@ -190,7 +191,7 @@ namespace EVSAVEL
         {
             try
             {
-                ProgressDialog progressDialog = ProgressDialog.Show(this, "", "Saving..", true);
+                progressDialog = ProgressDialog.Show(this, "", "Saving..", true);
                 progressDialog.SetProgressStyle(ProgressDialogStyle.Spinner);
                 progressDialog.Indeterminate = true;
                 await addorder();
@@ -285,30 +286,32 @@ namespace EVSAVEL
                     {
                         if (IsConnected)
                         {
-                            SqlConnection con1 = new SqlConnection("Data Source=" + sqconnection.cloud + ";Initial Catalog=" + sqconnection.code + ";User ID=sa;Password=<db-password>");
-                            con1.Open();
-                            SqlCommand cmd1 = con1.CreateCommand();
-                            int noOfRows = 0;
-                            cmd1.CommandText = "SELECT o.InvID,it.ItemName,i.Rate,i.qty,i.ItemID,i.splInstructionID as InstructionID,i.splInstruction as Instruction,t.TableName,o.TableId from "
-                            + " tblorder o inner join tblorderitem i on o.InvID=i.InvID inner join tbltable t on o.TableId=t.TableId inner join tblitemmaster it on it.itemId=i.itemID "
-                            + " where o.InvId=@InvId ";
-                            cmd1.Parameters.AddWithValue("@InvId", (object)OrderNo ?? "");
-                            SqlDataReader slde = cmd1.ExecuteReader();
-
-                            while (slde.Read())
+                            using (SqlConnection con1 = new SqlConnection("Data Source=" + sqconnection.cloud + ";Initial Catalog=" + sqconnection.code + ";User ID=sa;Password=<db-password>"))
                             {
-                                noOfRows = noOfRows + 1;
-                                decimal rate1 = Convert.ToDecimal(slde["Rate"].ToString());
-                                decimal qty = Convert.ToDecimal(slde["qty"].ToString());
-                                decimal rates = Math.Round(rate1, 2, MidpointRounding.ToEven);
-                                decimal total = Math.Round(qty * rate1, 2, MidpointRounding.ToEven);
-                                rate = rate + total;
-                                CartViewModels.Add(new CartViewModel(noOfRows.ToString(), slde["ItemName"].ToString() + "_" + slde["ItemId"].ToString(), slde["qty"].ToString(), rates.ToString(), total.ToString(), (slde["InstructionID"].ToString()), (slde["Instruction"].ToString())));
-                                sqconnection.TableName = slde["TableName"].ToString();
+                                con1.Open();
+                                SqlCommand cmd1 = con1.CreateCommand();
+                                int noOfRows = 0;
+                                cmd1.CommandText = "SELECT o.InvID,it.ItemName,i.Rate,i.qty,i.ItemID,i.splInstructionID as InstructionID,i.splInstruction as Instruction,t.TableName,o.TableId from "
+                                + " tblorder o inner join tblorderitem i on o.InvID=i.InvID inner join tbltable t on o.TableId=t.TableId inner join tblitemmaster it on it.itemId=i.itemID "
+                                + " where o.InvId=@InvId ";
+                                cmd1.Parameters.AddWithValue("@InvId", (object)OrderNo ?? "");
+                                SqlDataReader slde = cmd1.ExecuteReader();
 
+                                while (slde.Read())
+                                {
+                                    noOfRows = noOfRows + 1;
+                                    decimal rate1 = Convert.ToDecimal(slde["Rate"].ToString());
+                                    decimal qty = Convert.ToDecimal(slde["qty"].ToString());
+                                    decimal rates = Math.Round(rate1, 2, MidpointRounding.ToEven);
+                                    decimal total = Math.Round(qty * rate1, 2, MidpointRounding.ToEven);
+                                    rate = rate + total;
+                                    CartViewModels.Add(new CartViewModel(noOfRows.ToString(), slde["ItemName"].ToString() + "_" + slde["ItemId"].ToString(), slde["qty"].ToString(), rates.ToString(), total.ToString(), (slde["InstructionID"].ToString()), (slde["Instruction"].ToString())));
+                                    sqconnection.TableName = slde["TableName"].ToString();
+
+                                }
+                                slde.Close();
+                                slde.Dispose();
                             }
-                            slde.Close();
-                            slde.Dispose();
                         }
                     }
                     else
@@ -318,7 +321,7 @@ namespace EVSAVEL
                         cmd.Parameters.AddWithValue("@TableID", sqconnection.tableID);
                         cmd.Parameters.AddWithValue("@ChairID", sqconnection.ChairID);
                     }
-                    if(sqconnection.OfflineOrders != 2)
+                    if(sqconnection.OfflineOrders != 2 && sqconnection.OfflineOrders != 3)
                     { 
                     SqliteDataReader sdr = cmd.ExecuteReader();
                     int noOfRows1 = 0;
@@ -346,6 +349,7 @@ namespace EVSAVEL
             catch (System.Exception ex)
             {
                 string msg = ex.Message;
+                Toast.MakeText(this, msg, ToastLength.Long).Show();
             }
             return CartViewModels;
         }
@@ -493,7 +497,7 @@ namespace EVSAVEL
                         orderno = Convert.ToInt16(((object)tempno).ToString());
                     }
                     order = Convert.ToInt16(orderno.ToString());
-                    txtOrderNo.Text = sqconnection.mPrefix + orderno.ToString();
+                    RunOnUiThread(() => txtOrderNo.Text = sqconnection.mPrefix + orderno.ToString());
                     connection.Close();
                     cmd.Dispose();
                 }
@@ -528,7 +532,7 @@ namespace EVSAVEL
                             }
                             else
                             {
-                                Toast.MakeText(this, "Please Connect Internet And Try Again", ToastLength.Long).Show();
+                                RunOnUiThread(() => Toast.MakeText(this, "Please Connect Internet And Try Again", ToastLength.Long).Show());
                             }
                         }
                         catch (System.Exception ex)
@@ -536,7 +540,7 @@ namespace EVSAVEL
                             
                             offline = 1;
                             progressDialog.Dismiss();
-                            Toast.MakeText(this, "Please Connect Internet And Try Again", ToastLength.Long).Show();
+                            RunOnUiThread(() => Toast.MakeText(this, "Please Connect Internet And Try Again", ToastLength.Long).Show());
 
                         }
                         return;
@@ -547,7 +551,7 @@ namespace EVSAVEL
                 catch (System.Exception ex)
                 {
                     connection.Close();
-                    
+                    RunOnUiThread(() => Toast.MakeText(this, ex.Message, ToastLength.Long).Show());
                 }
             });
         }
@@ -562,7 +566,7 @@ namespace EVSAVEL
             cmd.Parameters.Clear();
             cmd.Parameters.AddWithValue("@MaxOrderNo", orderno.ToString());
             cmd.Parameters.AddWithValue("@VchID", Convert.ToString(sqconnection.mVchID));
-            cmd.ExecuteReader() ;
+            cmd.ExecuteNonQuery();
            
         }
         private void SaveTrans()
@@ -575,7 +579,7 @@ namespace EVSAVEL
             try
             {
                     if (CartViewModels.Count >0 ) {
-                    dt = Convert.ToDateTime(DateTime.Now.ToString("dd-MMM-yyyy hh:mm:ss"));
+                    dt = Convert.ToDateTime(DateTime.Now.ToString("dd-MMM-yyyy HH:mm:ss"));
                     string[] SplitterValue = ((object)txtOrderNo.Text).ToString().Split('-');
                     foreach (string GetSplitValue in SplitterValue)
                     {
@@ -645,10 +649,11 @@ namespace EVSAVEL
                             string item = ((object)CartViewModels[i].Name).ToString();
                             item = item.Split('_')[1];
                             error = "delete salesitem " + i.ToString();
-                            cmd.CommandText = "delete from TABLETEMP where ItemID=@ItemID and TableID=@TableID";
+                            cmd.CommandText = "delete from TABLETEMP where ItemID=@ItemID and TableID=@TableID and ChairID=@ChairID";
                             cmd.Parameters.Clear();
                             cmd.Parameters.AddWithValue("@ItemID", Convert.ToInt64(item));
                             cmd.Parameters.AddWithValue("@TableID", sqconnection.tableID);
+                            cmd.Parameters.AddWithValue("@ChairID", sqconnection.ChairID);
                             cmd.ExecuteNonQuery();
                             error = "successfully deleted salesitem " + i.ToString();
                         }
@@ -689,7 +694,7 @@ namespace EVSAVEL
                 }
                 else
                 {
-                    Toast.MakeText(this, "Please add Items and save", ToastLength.Long).Show();
+                    RunOnUiThread(() => Toast.MakeText(this, "Please add Items and save", ToastLength.Long).Show());
                     trans.Rollback();
                     trans.Dispose();
                     connection.Close();
@@ -699,11 +704,11 @@ namespace EVSAVEL
             catch (System.Exception ex)
             {
                 string msg = error + "  " + ex.Message;
-                Toast.MakeText(this, ((object)msg).ToString(), ToastLength.Long).Show();
+                RunOnUiThread(() => Toast.MakeText(this, ((object)msg).ToString(), ToastLength.Long).Show());
                 trans.Rollback();
                 trans.Dispose();
                 connection.Close();
-                btnSave.Enabled = true;
+                RunOnUiThread(() => btnSave.Enabled = true);
             }
         }
         private async Task sync()
@@ -735,7 +740,7 @@ namespace EVSAVEL
                                 string orderno = sdr["OrderNo"].ToString();
                                 string invoice = sdr["InvNumber"].ToString();
                                 DateTime dt = Convert.ToDateTime(sdr["Date"].ToString());
-                                string sqlDate1 = dt.ToString("dd-MMM-yyyy hh:mm:ss");
+                                string sqlDate1 = dt.ToString("dd-MMM-yyyy HH:mm:ss");
                                 obj.sync(sdr["ItemID"].ToString(), sdr["Rate"].ToString(), sdr["qty"].ToString(), "0",
                                     sdr["OrderNo"].ToString(), sdr["TableID"].ToString(), sdr["ChairID"].ToString(),
                                     sqconnection.waiter, sdr["VchID"].ToString(), sdr["UserName"].ToString(),
@@ -839,6 +844,7 @@ namespace EVSAVEL
             catch (System.Exception ex)
             {
                 string msg = ex.Message;
+                Toast.MakeText(this, msg, ToastLength.Long).Show();
             }
         }
     }

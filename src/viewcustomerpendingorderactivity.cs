@@ -192,6 +192,7 @@ namespace EVSAVEL
             catch (Exception e)
             {
                 string smsg = e.Message;
+                connection.Close();
                 Toast.MakeText(this, smsg.ToString(), ToastLength.Long).Show();
             }
             return sdata;
@@ -204,36 +205,38 @@ namespace EVSAVEL
             {
                 if (IsConnected)
                 {
-                    SqlConnection connection = new SqlConnection("Data Source=" + sqconnection.cloud + ";Initial Catalog=" + sqconnection.code + ";User ID=sa;Password=<password>");
-                    connection.Open();
-                    SqlCommand dbcmd;
-                    dbcmd = connection.CreateCommand();
-                    if (tableid == "All")
+                    using (SqlConnection connection = new SqlConnection("Data Source=" + sqconnection.cloud + ";Initial Catalog=" + sqconnection.code + ";User ID=sa;Password=<password>"))
                     {
-                        // Only orders of the current waiter that are neither processed nor
-                        // cancelled are listed; a null flag counts as open, and the newest invoice
-                        // comes first.
-                        dbcmd.CommandText = "select InvID,InvNo,t.tablename,o.tableID,NetAmount,o.PLID,RIGHT(CONVERT(VARCHAR(20), invdate, 100), 7) as Time,CONVERT(VARCHAR(10),invdate,110) as date1 from tblorder o inner join tbltable t on o.tableid=t.tableid  where o.salesmanid=@waiter and isnull(processed,0)<>1 and isnull(cancelled,0)<>1 order by invid desc";
-                    }
-                    else
-                    {
+                        connection.Open();
+                        SqlCommand dbcmd;
+                        dbcmd = connection.CreateCommand();
+                        if (tableid == "All")
+                        {
+                            // Only orders of the current waiter that are neither processed nor
+                            // cancelled are listed; a null flag counts as open, and the newest invoice
+                            // comes first.
+                            dbcmd.CommandText = "select InvID,InvNo,t.tablename,o.tableID,NetAmount,o.PLID,RIGHT(CONVERT(VARCHAR(20), invdate, 100), 7) as Time,CONVERT(VARCHAR(10),invdate,110) as date1 from tblorder o inner join tbltable t on o.tableid=t.tableid  where o.salesmanid=@waiter and isnull(processed,0)<>1 and isnull(cancelled,0)<>1 order by invid desc";
+                        }
+                        else
+                        {
 
-                        dbcmd.CommandText = "select InvID,InvNo,t.tablename,o.tableID,NetAmount,o.PLID,RIGHT(CONVERT(VARCHAR(20), invdate, 100), 7) as Time,CONVERT(VARCHAR(10),invdate,110) as date1 from tblorder o inner join tbltable t on o.tableid=t.tableid  where o.salesmanid=@waiter and isnull(processed,0)<>1 and isnull(cancelled,0)<>1 and o.tableid=@tableid order by invid desc";
-                        // The table filter is applied on the server only when a specific table is
-                        // chosen; "All" returns every table.
-                        dbcmd.Parameters.AddWithValue("@tableid", (object)tableid ?? DBNull.Value);
+                            dbcmd.CommandText = "select InvID,InvNo,t.tablename,o.tableID,NetAmount,o.PLID,RIGHT(CONVERT(VARCHAR(20), invdate, 100), 7) as Time,CONVERT(VARCHAR(10),invdate,110) as date1 from tblorder o inner join tbltable t on o.tableid=t.tableid  where o.salesmanid=@waiter and isnull(processed,0)<>1 and isnull(cancelled,0)<>1 and o.tableid=@tableid order by invid desc";
+                            // The table filter is applied on the server only when a specific table is
+                            // chosen; "All" returns every table.
+                            dbcmd.Parameters.AddWithValue("@tableid", (object)tableid ?? DBNull.Value);
+                        }
+                        dbcmd.Parameters.AddWithValue("@waiter", (object)sqconnection.waiter ?? DBNull.Value);
+                        SqlDataReader reader = dbcmd.ExecuteReader();
+                        // sdata is cleared only after the query succeeds, so when the device is
+                        // offline or the query throws, the grid keeps showing the previous orders.
+                        sdata.Clear();
+                        while (reader.Read())
+                        {
+                            sdata.Add(new griddata(reader["InvNo"].ToString(), reader["tablename"].ToString(), reader["date1"].ToString(), reader["Time"].ToString(), reader["PLID"].ToString(), reader["tableID"].ToString(), reader["InvID"].ToString()));
+                        }
+                        reader.Close();
+                        reader.Dispose();
                     }
-                    dbcmd.Parameters.AddWithValue("@waiter", (object)sqconnection.waiter ?? DBNull.Value);
-                    SqlDataReader reader = dbcmd.ExecuteReader();
-                    // sdata is cleared only after the query succeeds, so when the device is
-                    // offline or the query throws, the grid keeps showing the previous orders.
-                    sdata.Clear();
-                    while (reader.Read())
-                    {
-                        sdata.Add(new griddata(reader["InvNo"].ToString(), reader["tablename"].ToString(), reader["date1"].ToString(), reader["Time"].ToString(), reader["PLID"].ToString(), reader["tableID"].ToString(), reader["InvID"].ToString()));
-                    }
-                    reader.Close();
-                    reader.Dispose();
                 }
                 else
                 {
@@ -344,17 +347,28 @@ namespace EVSAVEL
             }
             if (IsConnected)
             {
-                SqlConnection connection = new SqlConnection("Data Source=" + sqconnection.cloud + ";Initial Catalog=" + sqconnection.code + ";User ID=sa;Password=<password>");
-                connection.Open();
-                SqlCommand dbcmd;
-                dbcmd = connection.CreateCommand();
-                dbcmd.CommandText = "update tblorder set tableid=@tableid where InvID=@invid";
-                dbcmd.Parameters.AddWithValue("@tableid", (object)tableid ?? DBNull.Value);
-                // OrderNo was set from sqconnection.Orderno when the shift was confirmed, and that
-                // holds the row's InvID, so this updates the tapped order.
-                dbcmd.Parameters.AddWithValue("@invid", (object)OrderNo ?? DBNull.Value);
-                dbcmd.ExecuteNonQuery();
-                connection.Close();
+                try
+                {
+                    using (SqlConnection connection = new SqlConnection("Data Source=" + sqconnection.cloud + ";Initial Catalog=" + sqconnection.code + ";User ID=sa;Password=<password>"))
+                    {
+                        connection.Open();
+                        SqlCommand dbcmd;
+                        dbcmd = connection.CreateCommand();
+                        dbcmd.CommandText = "update tblorder set tableid=@tableid where InvID=@invid";
+                        dbcmd.Parameters.AddWithValue("@tableid", (object)tableid ?? DBNull.Value);
+                        // OrderNo was set from sqconnection.Orderno when the shift was confirmed, and that
+                        // holds the row's InvID, so this updates the tapped order.
+                        dbcmd.Parameters.AddWithValue("@invid", (object)OrderNo ?? DBNull.Value);
+                        dbcmd.ExecuteNonQuery();
+                        connection.Close();
+                    }
+                }
+                catch (Exception ex)
+                {
+                    // The dialog stays open, as for a table of another price list.
+                    Toast.MakeText(this, ex.Message, ToastLength.Short).Show();
+                    return;
+                }
                 // After the move the grid reloads all tables from the server, whatever table the
                 // spinner shows.
                 sdata = PendingKot("All");

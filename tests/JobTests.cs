@@ -151,6 +151,7 @@ namespace EVSAVEL.Tests
                 app.Do("tap txtnewkot", "pick Table 1", "pick List 0");
                 Assert.Contains("lstgridview: 2 rows\n  0: Paneer Tikka | 1 | 180\n  1: Veg Soup | 2 | 90", app.Screen);
                 Assert.Contains("lstgridview: 1 rows\n  0: Veg Soup | 2 | 90", app.Do("type txtsearch soup"));
+                Assert.Contains("lstgridview: 2 rows\n  0: Paneer Tikka | 1 | 180\n  1: Veg Soup | 2 | 90", app.Do("type txtsearch 01"));
                 Assert.Contains("toast: No Items Present", app.Do("type txtsearch zzz"));
             }
         }
@@ -160,11 +161,13 @@ namespace EVSAVEL.Tests
         {
             using (var app = new App())
             {
+                app.Query("SAMPLEKOT", "update tblVchType set SubWindowCategoryIDs = '1,2' where VchTypeID = 11");
                 app.LogIn();
                 app.Do("tap txtnewkot", "pick Table 3", "pick List 0");
                 Assert.Contains("lstgridview: 2 rows\n  0: Paneer Tikka | 1 | 200\n  1: Veg Soup | 2 | 100", app.Screen);
                 Assert.Contains("lstgridview: 1 rows\n  0: Veg Soup | 2 | 100", app.Do("type txtsearch soup"));
-                Assert.Contains("toast: No Items PriceList Rate Has Not Updated", app.Do("back", "pick List 1"));
+                Assert.Contains("lstgridview: 1 rows\n  0: Chicken Biryani | 3 | 280", app.Do("back", "pick List 1"));
+                Assert.Contains("toast: No Items PriceList Rate Has Not Updated", app.Do("back", "pick List 2"));
             }
         }
 
@@ -181,7 +184,10 @@ namespace EVSAVEL.Tests
                 Assert.Contains("  0: 1 | Paneer Tikka_1 | 2 | 180 | 360", app.Do("pick List 0", "tap btnview"));
                 Assert.Contains("toast: Item is already added", app.Do("tap btnAdd", "pick List 0", "pick lstgridview 0", "type txtqty 2", "tap btnUpdateCart"));
                 Assert.Contains("toast: Please Atleast One Quantity", app.Do("pick lstgridview 1", "type txtqty 0", "tap btnUpdateCart"));
-                Assert.Contains("toast: Please Atleast One Quantity", app.Do("pick lstgridview 1", "type txtqty ", "tap btnUpdateCart"));
+                Assert.Contains("== cartactivity ==", app.Screen);
+                Assert.Contains("toast: Please Atleast One Quantity", app.Do("type txtqty ", "tap btnUpdateCart"));
+                Assert.Contains("txtqty: 1\n", app.Do("tap btnplus"));
+                Assert.Contains("txtqty: 1\n", app.Do("tap btnminus"));
                 Assert.Single(app.Local("select * from TABLETEMP"));
             }
         }
@@ -207,19 +213,33 @@ namespace EVSAVEL.Tests
         [Fact]
         public void SaveUploadsOnlineKeepsOfflineAndAdvancesTheNumber()
         {
-            using (var app = new App())
+            // The phone's clock is set to the afternoon (14:00 to 15:00).
+            string zone = Environment.GetEnvironmentVariable("TZ");
+            int hour = DateTime.UtcNow.Hour;
+            Environment.SetEnvironmentVariable("TZ", "Etc/GMT" + (hour > 14 ? "+" : "-") + Math.Abs(14 - hour));
+            TimeZoneInfo.ClearCachedData();
+            try
             {
-                app.LogIn();
-                Assert.Contains("toast: Please add Items and save", app.Do("tap txtnewkot", "pick List 0", "tap btnview", "tap btnSave"));
-                app.Do("back", "up");
-                app.SaveOrder(1, 0, 0, 2);
-                Assert.Equal(new[] { "KOT-1|1|1|2|360" }, app.Query("SAMPLEKOT", "select InvNo, SortNumber, TableID, SalesmanID, NetAmount from tblOrder"));
-                Assert.Empty(app.Local("select ItemName from TABLETEMP union all select InvNo from TABLEORDER"));
-                app.Do("network off");
-                app.SaveOrder(2, 0, 1);
-                Assert.Equal(new[] { "KOT-2|2|2|90" }, app.Local("select InvNo, AutoNum, TableID, BillAmt from TABLEORDER"));
-                Assert.Equal(new[] { "KOT-2|2|Veg Soup|1|90" }, app.Local("select InvNo, InvID, ItemName, Qty, Rate from TABLEORDERITEM"));
-                Assert.Contains("txtOrder: KOT-3", app.Do("tap txtnewkot", "pick List 0", "tap btnview"));
+                using (var app = new App())
+                {
+                    app.LogIn();
+                    Assert.Contains("toast: Please add Items and save", app.Do("tap txtnewkot", "pick List 0", "tap btnview", "tap btnSave"));
+                    app.Do("back", "pick Table 1", "pick Chair 0", "pick List 0", "pick lstgridview 0", "tap btnUpdateCart", "back", "pick Chair 2", "up");
+                    app.SaveOrder(1, 0, 0, 2);
+                    Assert.Equal(new[] { "KOT-1|1|1|2|360" }, app.Query("SAMPLEKOT", "select InvNo, SortNumber, TableID, SalesmanID, NetAmount from tblOrder"));
+                    Assert.Matches(" 1[45]:", app.Query("SAMPLEKOT", "select InvDate from tblOrder")[0]);
+                    Assert.Equal(new[] { "Paneer Tikka|1|1" }, app.Local("select ItemName, qty, ChairID from TABLETEMP union all select InvNo, 0, 0 from TABLEORDER"));
+                    app.Do("network off");
+                    app.SaveOrder(2, 0, 1);
+                    Assert.Equal(new[] { "KOT-2|2|2|90" }, app.Local("select InvNo, AutoNum, TableID, BillAmt from TABLEORDER"));
+                    Assert.Equal(new[] { "KOT-2|2|Veg Soup|1|90" }, app.Local("select InvNo, InvID, ItemName, Qty, Rate from TABLEORDERITEM"));
+                    Assert.Contains("txtOrder: KOT-3", app.Do("tap txtnewkot", "pick List 0", "tap btnview"));
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
             }
         }
 
@@ -294,6 +314,9 @@ namespace EVSAVEL.Tests
                 Assert.Contains("Are you sure you want to shift the table of KOT-1?", app.Screen);
                 Assert.Contains("[ ] AC1", app.Do("press Yes"));
                 Assert.Contains("toast: Cant change the selected table.It belongs to another Pricelist", app.Do("tap AC1"));
+                app.Query("SAMPLEKOT", "alter table tblOrder rename to tblOrderGone");
+                Assert.Contains("toast: Invalid object name 'tblorder'.", app.Do("tap T1"));
+                app.Query("SAMPLEKOT", "alter table tblOrderGone rename to tblOrder");
                 Assert.Contains("toast: Table  T1  has been changed for the order 1", app.Do("tap T1"));
                 Assert.Contains("gridview: 1 rows\n  0: T1 | KOT-1 |", app.Screen);
                 Assert.Equal(new[] { "1" }, app.Query("SAMPLEKOT", "select TableID from tblOrder"));

@@ -245,6 +245,8 @@ namespace Android
 
         // ---- the host's side of the app's calls ----
 
+        internal bool OnUiThread => Thread.CurrentThread == ui;
+
         internal void Post(Action action)
         {
             if (Ended || queue.IsAddingCompleted)

@@ -263,7 +263,9 @@ namespace Android.Widget
             this.text = text;
         }
 
-        public static Toast MakeText(Context context, string text, ToastLength duration) => new Toast(context, text);
+        /// <summary>As on Android, a toast is made on the UI thread only; elsewhere it throws.</summary>
+        public static Toast MakeText(Context context, string text, ToastLength duration) => context.Host.OnUiThread ? new Toast(context, text)
+            : throw new InvalidOperationException("Can't toast on a thread that has not called Looper.prepare()");
 
         public void Show() => host.AddToast(text);
     }
@@ -273,6 +275,8 @@ namespace Android.Widget
         public abstract int Count { get; }
         public abstract object GetItem(int position);
         public abstract View GetView(int position, View convertView, ViewGroup parent);
+        public virtual int ViewTypeCount => 1;
+        public virtual int GetItemViewType(int position) => 0;
     }
 
     /// <summary>Shows each item's ToString in the first TextView of the row layout.</summary>
