@@ -224,7 +224,7 @@ namespace EVSAVEL
                     connection.Open();
                 }
                 var cmd1 = new SqliteCommand(connection);
-                int k = Convert.ToInt16(ItemID.ToString().ToString());
+                int k = Convert.ToInt16(ItemID.ToString());
 
                 if ((txtqty.Text == "") || (txtqty.Text=="0"))
                 {
@@ -346,7 +346,7 @@ namespace EVSAVEL
             {
                 connection.Close();
                 string s = DDD.Message;
-                Toast.MakeText(this, s.ToString(), ToastLength.Long).Show();
+                Toast.MakeText(this, s, ToastLength.Long).Show();
                 return false;
             }
         }
@@ -382,7 +382,7 @@ namespace EVSAVEL
                 using (var cmd = connection.CreateCommand())
                 {
                     connection.Open();
-                   int k = Convert.ToInt16(ItemID.ToString().ToString());
+                   int k = Convert.ToInt16(ItemID.ToString());
 
                     cmd.CommandText = "delete from TABLETEMP where ItemId=" + k + " and TableID="+sqconnection.tableID + " and ChairID=@ChairID";
                     cmd.Parameters.AddWithValue("@ChairID", Convert.ToString(sqconnection.ChairID));

@@ -207,13 +207,13 @@ namespace EVSAVEL
                                 string categoryidlist = string.Join(",", categoryids.Select((id, c) => "@categoryid" + c));
                                 if (search == true)
                                 {
-                                    command.CommandText = "select ItemName,ItemCode,TABLEITEM.ItemID as ItemID,TABLEPRICELIST.PLSrate as Srate from TABLEITEM inner join TABLEPRICELIST on TABLEITEM.ItemID=TABLEPRICELIST.ItemID where cid=" + sqconnection.categoryID + "  and ItemName like '%' || @search || '%' and PriceListID=" + System.Convert.ToInt16(plid.ToString()) + " and cid in(" + categoryidlist + ") order by ItemName";
+                                    command.CommandText = "select ItemName,ItemCode,TABLEITEM.ItemID as ItemID,TABLEPRICELIST.PLSrate as Srate from TABLEITEM inner join TABLEPRICELIST on TABLEITEM.ItemID=TABLEPRICELIST.ItemID where cid=" + sqconnection.categoryID + "  and ItemName like '%' || @search || '%' and PriceListID=" + System.Convert.ToInt16(plid) + " and cid in(" + categoryidlist + ") order by ItemName";
 
                                 }
                                 else
                                 {
                                     command.CommandText = "";
-                                    command.CommandText = "select ItemName,ItemCode,TABLEITEM.ItemID as ItemID,TABLEPRICELIST.PLSrate as Srate from TABLEITEM inner join TABLEPRICELIST on TABLEITEM.ItemID=TABLEPRICELIST.ItemID where cid=" + sqconnection.categoryID + " and PriceListID=" + System.Convert.ToInt16(plid.ToString()) + " and cid in(" + categoryidlist + ") order by ItemName";
+                                    command.CommandText = "select ItemName,ItemCode,TABLEITEM.ItemID as ItemID,TABLEPRICELIST.PLSrate as Srate from TABLEITEM inner join TABLEPRICELIST on TABLEITEM.ItemID=TABLEPRICELIST.ItemID where cid=" + sqconnection.categoryID + " and PriceListID=" + System.Convert.ToInt16(plid) + " and cid in(" + categoryidlist + ") order by ItemName";
 
                                 }
                             }
@@ -221,13 +221,13 @@ namespace EVSAVEL
                             {
                                 if (search == true)
                                 {
-                                    command.CommandText = "select ItemName,ItemCode,TABLEITEM.ItemID as ItemID,TABLEPRICELIST.PLSrate as Srate from TABLEITEM inner join TABLEPRICELIST on TABLEITEM.ItemID=TABLEPRICELIST.ItemID where cid=" + sqconnection.categoryID + "  and ItemName like '%' || @search || '%' and PriceListID=" + System.Convert.ToInt16(plid.ToString()) + " order by ItemName";
+                                    command.CommandText = "select ItemName,ItemCode,TABLEITEM.ItemID as ItemID,TABLEPRICELIST.PLSrate as Srate from TABLEITEM inner join TABLEPRICELIST on TABLEITEM.ItemID=TABLEPRICELIST.ItemID where cid=" + sqconnection.categoryID + "  and ItemName like '%' || @search || '%' and PriceListID=" + System.Convert.ToInt16(plid) + " order by ItemName";
 
                                 }
                                 else
                                 {
                                     command.CommandText = "";
-                                    command.CommandText = "select ItemName,ItemCode,TABLEITEM.ItemID as ItemID,TABLEPRICELIST.PLSrate as Srate from TABLEITEM inner join TABLEPRICELIST on TABLEITEM.ItemID=TABLEPRICELIST.ItemID where cid=" + sqconnection.categoryID + " and PriceListID=" + System.Convert.ToInt16(plid.ToString()) + " order by ItemName";
+                                    command.CommandText = "select ItemName,ItemCode,TABLEITEM.ItemID as ItemID,TABLEPRICELIST.PLSrate as Srate from TABLEITEM inner join TABLEPRICELIST on TABLEITEM.ItemID=TABLEPRICELIST.ItemID where cid=" + sqconnection.categoryID + " and PriceListID=" + System.Convert.ToInt16(plid) + " order by ItemName";
                                 }
                             }
                         }
@@ -254,13 +254,13 @@ namespace EVSAVEL
                         {
                             if (search == true)
                             {
-                                command.CommandText = "select ItemName,ItemCode,TABLEITEM.ItemID as ItemID,TABLEPRICELIST.PLSrate as Srate from TABLEITEM inner join TABLEPRICELIST on TABLEITEM.ItemID=TABLEPRICELIST.ItemID where  ItemName like '%' || @search || '%' and PriceListID=" + System.Convert.ToInt16(plid.ToString()) + " order by ItemName";
+                                command.CommandText = "select ItemName,ItemCode,TABLEITEM.ItemID as ItemID,TABLEPRICELIST.PLSrate as Srate from TABLEITEM inner join TABLEPRICELIST on TABLEITEM.ItemID=TABLEPRICELIST.ItemID where  ItemName like '%' || @search || '%' and PriceListID=" + System.Convert.ToInt16(plid) + " order by ItemName";
 
                             }
                             else
                             {
                                 command.CommandText = "";
-                                command.CommandText = "select ItemName,ItemCode,TABLEITEM.ItemID as ItemID,TABLEPRICELIST.PLSrate as Srate from TABLEITEM inner join TABLEPRICELIST on TABLEITEM.ItemID=TABLEPRICELIST.ItemID and PriceListID=" + System.Convert.ToInt16(plid.ToString()) + " order by ItemName";
+                                command.CommandText = "select ItemName,ItemCode,TABLEITEM.ItemID as ItemID,TABLEPRICELIST.PLSrate as Srate from TABLEITEM inner join TABLEPRICELIST on TABLEITEM.ItemID=TABLEPRICELIST.ItemID and PriceListID=" + System.Convert.ToInt16(plid) + " order by ItemName";
 
                             }
                         }

@@ -104,7 +104,7 @@ namespace EVSAVEL
                 linlistheading.Visibility = ViewStates.Visible;
                 idsave.Visibility = ViewStates.Visible;
                 ls.Adapter = new CartViewModelAdapter(this, Resource.Layout.list_item, (getAllNotes()));
-                txtAmount.Text = rate.ToString(); ;
+                txtAmount.Text = rate.ToString();
                 txtTable.Text = sqconnection.TableName.ToString();
                 ordernofn();
             }
@@ -124,7 +124,7 @@ namespace EVSAVEL
         {
             switch (item.ItemId)
             {
-                case global::Android.Resource.Id.Home:
+                case Android.Resource.Id.Home:
                      this.Finish();
                     Intent _intent = new Intent(this, typeof(orderheadingactivity));
                     this.StartActivity(_intent);
@@ -205,7 +205,7 @@ namespace EVSAVEL
             catch(System.Exception ex)
             {
                 this.progressDialog.Dismiss();
-                Toast.MakeText(this, ((object)ex.Message).ToString(), ToastLength.Long).Show();
+                Toast.MakeText(this, ex.Message, ToastLength.Long).Show();
             }
         }
 
@@ -228,9 +228,9 @@ namespace EVSAVEL
                     Intent i = new Intent(this, typeof(cartactivity));
                     var items = ls.GetItemAtPosition(e.Position);
                     List<CartViewModel> getdata = new List<CartViewModel>();
-                    string id = ((object)CartViewModels[e.Position].id).ToString();
-                    string qty = ((object)CartViewModels[e.Position].qty).ToString();
-                    string name = ((object)CartViewModels[e.Position].Name).ToString();
+                    string id = CartViewModels[e.Position].id;
+                    string qty = CartViewModels[e.Position].qty;
+                    string name = CartViewModels[e.Position].Name;
                     string[] SplitterValue = name.Split('_');
                     name = SplitterValue[1];
                     string id1 = SplitterValue[0];
@@ -244,7 +244,7 @@ namespace EVSAVEL
             }
             catch (System.Exception ex)
             {
-                Toast.MakeText(this, ((object)ex.Message).ToString(), ToastLength.Long).Show();
+                Toast.MakeText(this, ex.Message, ToastLength.Long).Show();
             }
         }
         private List<CartViewModel> getvwOrders()
@@ -262,7 +262,7 @@ namespace EVSAVEL
                 decimal total = Math.Round(qty * rate1, 2, MidpointRounding.ToEven);
                 rate = rate + total;
                 i = i + 1;
-                CartViewModels.Add(new CartViewModel(i.ToString(), slde["itemname"].ToString() + "_" + slde["itemid"].ToString(), slde["qty"].ToString(), rates.ToString(), total.ToString(), (slde["InstructionId"].ToString()), (slde["Instruction"].ToString())));
+                CartViewModels.Add(new CartViewModel(i.ToString(), slde["itemname"].ToString() + "_" + slde["itemid"].ToString(), slde["qty"].ToString(), rates.ToString(), total.ToString(), slde["InstructionId"].ToString(), slde["Instruction"].ToString()));
             }
             return CartViewModels;
         }
@@ -294,7 +294,7 @@ namespace EVSAVEL
                                 cmd1.CommandText = "SELECT o.InvID,it.ItemName,i.Rate,i.qty,i.ItemID,i.splInstructionID as InstructionID,i.splInstruction as Instruction,t.TableName,o.TableId from "
                                 + " tblorder o inner join tblorderitem i on o.InvID=i.InvID inner join tbltable t on o.TableId=t.TableId inner join tblitemmaster it on it.itemId=i.itemID "
                                 + " where o.InvId=@InvId ";
-                                cmd1.Parameters.AddWithValue("@InvId", (object)OrderNo ?? "");
+                                cmd1.Parameters.AddWithValue("@InvId", OrderNo ?? "");
                                 SqlDataReader slde = cmd1.ExecuteReader();
 
                                 while (slde.Read())
@@ -305,7 +305,7 @@ namespace EVSAVEL
                                     decimal rates = Math.Round(rate1, 2, MidpointRounding.ToEven);
                                     decimal total = Math.Round(qty * rate1, 2, MidpointRounding.ToEven);
                                     rate = rate + total;
-                                    CartViewModels.Add(new CartViewModel(noOfRows.ToString(), slde["ItemName"].ToString() + "_" + slde["ItemId"].ToString(), slde["qty"].ToString(), rates.ToString(), total.ToString(), (slde["InstructionID"].ToString()), (slde["Instruction"].ToString())));
+                                    CartViewModels.Add(new CartViewModel(noOfRows.ToString(), slde["ItemName"].ToString() + "_" + slde["ItemId"].ToString(), slde["qty"].ToString(), rates.ToString(), total.ToString(), slde["InstructionID"].ToString(), slde["Instruction"].ToString()));
                                     sqconnection.TableName = slde["TableName"].ToString();
 
                                 }
@@ -338,7 +338,7 @@ namespace EVSAVEL
                         decimal total = Math.Round(qty * rate1, 2, MidpointRounding.ToEven);
                         rate = rate + total;
                         noOfRows1 = noOfRows1 + 1;
-                        CartViewModels.Add(new CartViewModel(noOfRows1.ToString(), sdr["ItemName"].ToString() + "_" + sdr["ItemId"].ToString(), sdr["qty"].ToString(), rates.ToString(), total.ToString(), (sdr["InstructionID"].ToString()), (sdr["Instruction"].ToString())));
+                        CartViewModels.Add(new CartViewModel(noOfRows1.ToString(), sdr["ItemName"].ToString() + "_" + sdr["ItemId"].ToString(), sdr["qty"].ToString(), rates.ToString(), total.ToString(), sdr["InstructionID"].ToString(), sdr["Instruction"].ToString()));
 
                     }
                     cmd.Dispose();
@@ -385,7 +385,7 @@ namespace EVSAVEL
             catch (System.Exception ex)
             {
                 string msg = ex.Message;
-                Toast.MakeText(this, ((object)msg).ToString(), ToastLength.Long).Show();
+                Toast.MakeText(this, msg, ToastLength.Long).Show();
             }
             return offlinelist;
         }
@@ -421,9 +421,9 @@ namespace EVSAVEL
                     else
                     {
                         cmd1.CommandText = "select InvNo,t.tablename,NetAmount,o.PLID from tblorder o inner join tbltable t on o.tableid=t.tableid  where o.salesmanid=@waiter and isnull(processed,0)<>1 and isnull(cancelled,0)<>1 and o.tableid=@tableid order by invid desc";
-                        cmd1.Parameters.AddWithValue("@tableid", (object)tableid ?? "");
+                        cmd1.Parameters.AddWithValue("@tableid", tableid ?? "");
                     }
-                    cmd1.Parameters.AddWithValue("@waiter", (object)sqconnection.waiter ?? "");
+                    cmd1.Parameters.AddWithValue("@waiter", sqconnection.waiter ?? "");
                     SqlDataReader slde = cmd1.ExecuteReader();
 
                     offlinelist.Clear();
@@ -443,7 +443,7 @@ namespace EVSAVEL
             catch (System.Exception ex)
             {
                 string msg = ex.Message;
-                Toast.MakeText(this, ((object)msg).ToString(), ToastLength.Long).Show();
+                Toast.MakeText(this, msg, ToastLength.Long).Show();
             }
             return offlinelist;
         }
@@ -461,7 +461,7 @@ namespace EVSAVEL
                     cmd.CommandText = "SELECT max(AutoNum)+1  FROM TABLEORDER";
                     SqliteDataReader slde = cmd.ExecuteReader();
                     slde.Read();
-                    tempno = ((object)slde[0]).ToString();
+                    tempno = slde[0].ToString();
                     if (tempno == "")
                     {
                         tempno = "1";
@@ -487,14 +487,14 @@ namespace EVSAVEL
 
                         }
                     }
-                    orderno = Convert.ToInt16(((object)str).ToString());
-                    if (Convert.ToInt16(((object)str).ToString()) > Convert.ToInt16(((object)tempno).ToString()))
+                    orderno = Convert.ToInt16(str);
+                    if (Convert.ToInt16(str) > Convert.ToInt16(tempno))
                     {
-                        orderno = Convert.ToInt16(((object)str).ToString());
+                        orderno = Convert.ToInt16(str);
                     }
                     else
                     {
-                        orderno = Convert.ToInt16(((object)tempno).ToString());
+                        orderno = Convert.ToInt16(tempno);
                     }
                     order = Convert.ToInt16(orderno.ToString());
                     RunOnUiThread(() => txtOrderNo.Text = sqconnection.mPrefix + orderno.ToString());
@@ -557,10 +557,10 @@ namespace EVSAVEL
         }
         public void offlineUpdate(SqliteCommand cmd)
         {
-            string[] SplitterValue = ((object)txtOrderNo.Text).ToString().Split('-');
+            string[] SplitterValue = txtOrderNo.Text.Split('-');
             foreach (string GetSplitValue in SplitterValue)
             {
-                string Orderno = ((object)GetSplitValue).ToString();
+                string Orderno = GetSplitValue;
             }
             cmd.CommandText = "update TABLEORDERNO set MaxOrderNo=@MaxOrderNo where VoucherTypeID=@VchID";
             cmd.Parameters.Clear();
@@ -580,17 +580,17 @@ namespace EVSAVEL
             {
                     if (CartViewModels.Count >0 ) {
                     dt = Convert.ToDateTime(DateTime.Now.ToString("dd-MMM-yyyy HH:mm:ss"));
-                    string[] SplitterValue = ((object)txtOrderNo.Text).ToString().Split('-');
+                    string[] SplitterValue = txtOrderNo.Text.Split('-');
                     foreach (string GetSplitValue in SplitterValue)
                     {
-                        string Orderno = ((object)GetSplitValue).ToString();
+                        string Orderno = GetSplitValue;
                     }
                     cmd.CommandText = "Insert into TABLEORDER(InvNo,AutoNum,InvDate,VchType,TABLEID,BillAmt,CCID,PLID,ROWCOUNT) Values (@InvNo,@AutoNum,@InvDate,@VchType,@TableID,@BillAmt,@CCID,@PLID,@RowCount)";
                     cmd.Parameters.Clear();
                     cmd.Parameters.AddWithValue("@InvNo", txtOrderNo.Text);
                     cmd.Parameters.AddWithValue("@AutoNum", Convert.ToInt16(orderno));
                     cmd.Parameters.AddWithValue("@InvDate", dt.ToString());
-                    cmd.Parameters.AddWithValue("@VchType", Convert.ToInt16(((object)sqconnection.mVchID).ToString()));
+                    cmd.Parameters.AddWithValue("@VchType", Convert.ToInt16(sqconnection.mVchID.ToString()));
                     cmd.Parameters.AddWithValue("@TableID", Convert.ToInt16(sqconnection.tableID.ToString()));
                     cmd.Parameters.AddWithValue("@BillAmt", rate);
                     cmd.Parameters.AddWithValue("@CCID", sqconnection.ccid);
@@ -619,22 +619,22 @@ namespace EVSAVEL
 
                     for (int i = 0; i <= CartViewModels.Count - 1; i++)
                         {
-                            string item = ((object)CartViewModels[i].Name).ToString();
+                            string item = CartViewModels[i].Name;
                             string[] splitinvoice = item.Split('_');
                             item = splitinvoice[1];
                             string itemnme = splitinvoice[0];
-                            decimal amt = Convert.ToDecimal(((object)CartViewModels[i].qty).ToString()) * Convert.ToDecimal(((object)CartViewModels[i].rate).ToString());
+                            decimal amt = Convert.ToDecimal(CartViewModels[i].qty) * Convert.ToDecimal(CartViewModels[i].rate);
                             cmd.CommandText = "Insert into TABLEORDERITEM(InvID,InvNo,ItemId,ItemName,Qty,Rate,Amount,InstructionID,instruction) Values (@InvID,@InvNo,@ItemId,@ItemName,@Qty,@Rate,@Amount,@InstructionID,@Instruction)";
                             cmd.Parameters.Clear();
                             cmd.Parameters.AddWithValue("@InvID", invid);
                             cmd.Parameters.AddWithValue("@InvNo", txtOrderNo.Text);
                             cmd.Parameters.AddWithValue("@ItemId", Convert.ToInt64(item));
                             cmd.Parameters.AddWithValue("@ItemName", itemnme);
-                            cmd.Parameters.AddWithValue("@Qty", Convert.ToInt16(((object)CartViewModels[i].qty).ToString()));
-                            cmd.Parameters.AddWithValue("@Rate", Convert.ToDecimal(((object)CartViewModels[i].rate).ToString()));
+                            cmd.Parameters.AddWithValue("@Qty", Convert.ToInt16(CartViewModels[i].qty));
+                            cmd.Parameters.AddWithValue("@Rate", Convert.ToDecimal(CartViewModels[i].rate));
                             cmd.Parameters.AddWithValue("@Amount", amt);
-                            cmd.Parameters.AddWithValue("@InstructionID", ((object)CartViewModels[i].InstructionID).ToString());
-                            cmd.Parameters.AddWithValue("@Instruction", ((object)CartViewModels[i].Instruction).ToString());
+                            cmd.Parameters.AddWithValue("@InstructionID", CartViewModels[i].InstructionID);
+                            cmd.Parameters.AddWithValue("@Instruction", CartViewModels[i].Instruction);
                             cmd.ExecuteNonQuery();
                             error = "Master; ";
                         }
@@ -646,7 +646,7 @@ namespace EVSAVEL
 
                         for (int i = 0; i <= CartViewModels.Count - 1; i++)
                         {
-                            string item = ((object)CartViewModels[i].Name).ToString();
+                            string item = CartViewModels[i].Name;
                             item = item.Split('_')[1];
                             error = "delete salesitem " + i.ToString();
                             cmd.CommandText = "delete from TABLETEMP where ItemID=@ItemID and TableID=@TableID and ChairID=@ChairID";
@@ -704,7 +704,7 @@ namespace EVSAVEL
             catch (System.Exception ex)
             {
                 string msg = error + "  " + ex.Message;
-                RunOnUiThread(() => Toast.MakeText(this, ((object)msg).ToString(), ToastLength.Long).Show());
+                RunOnUiThread(() => Toast.MakeText(this, msg, ToastLength.Long).Show());
                 trans.Rollback();
                 trans.Dispose();
                 connection.Close();
@@ -744,7 +744,7 @@ namespace EVSAVEL
                                 obj.sync(sdr["ItemID"].ToString(), sdr["Rate"].ToString(), sdr["qty"].ToString(), "0",
                                     sdr["OrderNo"].ToString(), sdr["TableID"].ToString(), sdr["ChairID"].ToString(),
                                     sqconnection.waiter, sdr["VchID"].ToString(), sdr["UserName"].ToString(),
-                                    ((object)sqlDate1).ToString(), sdr["InstructionID"].ToString(),
+                                    sqlDate1, sdr["InstructionID"].ToString(),
                                     sdr["InvNumber"].ToString(), sqconnection.cloud, sqconnection.code);
                             }
                             cmds.Dispose();
@@ -761,7 +761,7 @@ namespace EVSAVEL
                             {
                                 for (int i = 0; i < listoforderno.Count; i++)
                                 {
-                                    string value = ((object)listoforderno[i]).ToString();
+                                    string value = listoforderno[i];
                                     connection.Open();
                                     cmdss.CommandText = "delete from TABLEORDER where orderno=@orderno";
                                     cmdss.Parameters.Clear();
@@ -792,7 +792,7 @@ namespace EVSAVEL
                             Toast.MakeText(this, "Please Update New InventoryBiz Exe And Update Database", ToastLength.Long).Show();
                         }
 
-                        Toast.MakeText(this, ((object)msgex).ToString(), ToastLength.Long).Show();
+                        Toast.MakeText(this, msgex, ToastLength.Long).Show();
                     }
 
                 }

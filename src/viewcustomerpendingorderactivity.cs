@@ -79,7 +79,7 @@ namespace EVSAVEL
             // Handlers are attached after the first load; Android raises ItemSelected for the
             // initial spinner selection, so the list loads a second time once the view is laid
             // out.
-            list.ItemClick += List_ItemClick; ;
+            list.ItemClick += List_ItemClick;
             spinnertable.ItemSelected += Spinnertable_ItemSelected;
         }
 
@@ -193,7 +193,7 @@ namespace EVSAVEL
             {
                 string smsg = e.Message;
                 connection.Close();
-                Toast.MakeText(this, smsg.ToString(), ToastLength.Long).Show();
+                Toast.MakeText(this, smsg, ToastLength.Long).Show();
             }
             return sdata;
         }
@@ -251,7 +251,7 @@ namespace EVSAVEL
 
                 string smsg = e.Message;
 
-                Toast.MakeText(this, smsg.ToString(), ToastLength.Long).Show();
+                Toast.MakeText(this, smsg, ToastLength.Long).Show();
             }
             return sdata;
         }
