@@ -287,7 +287,6 @@ namespace EVSAVEL
         {
             try
             {
-                Spinner spinner = (Spinner)sender;
 
                 // The spinner position is used as an index into obj1.sdata. The adapter's list
                 // must come from the same getCompanyList call that filled sdata, or the position

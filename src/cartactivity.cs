@@ -92,7 +92,6 @@ namespace EVSAVEL
         {
             try
             {
-                Spinner spinner = (Spinner)sender;
                 InstructionId = obj.idata.ElementAt(e.Position).Id.ToString();
                 Instruction = obj.idata.ElementAt(e.Position).Name.ToString();
             }
@@ -240,7 +239,6 @@ namespace EVSAVEL
                 if (rdr.HasRows == true)
                 {
                     rdr.Read();
-                    string ab = rdr["ItemName"].ToString();
                     csd= rdr["qty"].ToString();
                     rdr.Dispose();
                     cmd1.Connection.Close();

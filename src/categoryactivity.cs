@@ -87,7 +87,6 @@ namespace EVSAVEL
         {
             try
             {
-                Spinner spinner = (Spinner)sender;
                 // Position indexes cdata, which must stay in the same order as the list given to
                 // the chair adapter.
                 sqconnection.ChairID = obj.cdata.ElementAt(e.Position).Id.ToString();
@@ -102,7 +101,6 @@ namespace EVSAVEL
         {
             try
             {
-                Spinner spinner = (Spinner)sender;
                 // Convert.ToInt16 limits these ids to the short range; a larger or non-numeric
                 // value throws and is swallowed below, leaving the earlier fields already written
                 // and the later ones unchanged.

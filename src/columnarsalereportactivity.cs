@@ -120,7 +120,6 @@ namespace EVSAVEL
         {
 
             Intent i = new Intent(this, typeof(cartactivity));
-            object item = ls.GetItemAtPosition(e.Position);
 
 
 
@@ -284,7 +283,6 @@ namespace EVSAVEL
                         command.Parameters.AddWithValue("@search", txtsearch.Text);
                     }
                     var items = command.ExecuteReader();
-                    List<string> name = new List<string>();
                     SuperAwesomeModels.Clear();
                     if (items.HasRows)
                     {

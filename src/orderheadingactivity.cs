@@ -72,7 +72,6 @@ namespace EVSAVEL
             {
                 this.RunOnUiThread(() =>
                 {
-                    var time = DateTime.Now;
                     viewpager.SetCurrentItem(pageNumber, true);
                     viewpager.SetClipToPadding(false);
 

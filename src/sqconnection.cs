@@ -212,7 +212,6 @@ namespace EVSAVEL
                                 command1.Parameters.AddWithValue("@username", uname.Text.ToUpper());
                                 command1.Parameters.AddWithValue("@pwd", z);
                                 var name = command1.ExecuteReader();
-                                List<string> name1 = new List<string>();
                                 z = "";
                                 username = true;
                                 while (name.Read())

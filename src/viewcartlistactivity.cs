@@ -135,7 +135,7 @@ namespace EVSAVEL
         }
         public override void OnBackPressed()
         {
-            Intent i = new Intent();
+            Intent i;
             if (sqconnection.OfflineOrders == 2 || sqconnection.OfflineOrders == 3 || sqconnection.OfflineOrders == 1)
             {
                 i = new Intent(this, typeof(viewcustomerpendingorderactivity));
@@ -226,18 +226,15 @@ namespace EVSAVEL
                 else
                 {
                     Intent i = new Intent(this, typeof(cartactivity));
-                    var items = ls.GetItemAtPosition(e.Position);
-                    List<CartViewModel> getdata = new List<CartViewModel>();
-                    string id = CartViewModels[e.Position].id;
                     string qty = CartViewModels[e.Position].qty;
                     string name = CartViewModels[e.Position].Name;
                     string[] SplitterValue = name.Split('_');
-                    name = SplitterValue[1];
-                    string id1 = SplitterValue[0];
-                    i.PutExtra("ItemName", id1.ToString());
-                    i.PutExtra("ItemID", name.ToString());
+                    string itemid = SplitterValue[1];
+                    string itemname = SplitterValue[0];
+                    i.PutExtra("ItemName", itemname);
+                    i.PutExtra("ItemID", itemid);
                     
-                    i.PutExtra("qty", qty.ToString());
+                    i.PutExtra("qty", qty);
                     this.Finish();
                     this.StartActivity(i);
                 }
@@ -524,7 +521,6 @@ namespace EVSAVEL
                             if (((ConnectivityManager)GetSystemService(Context.ConnectivityService)).ActiveNetworkInfo.IsConnected)
                             {
                                 syncstatus = 4;
-                                new sqconnection();
                                 obj1.sync(sqconnection.cloud, sqconnection.code, sqconnection.mVchID, sqconnection.waiter);
                                 connection.Close();
                                 this.FinishAndRemoveTask(); Intent ii = new Intent(this, typeof(categoryactivity));
@@ -557,11 +553,6 @@ namespace EVSAVEL
         }
         public void offlineUpdate(SqliteCommand cmd)
         {
-            string[] SplitterValue = txtOrderNo.Text.Split('-');
-            foreach (string GetSplitValue in SplitterValue)
-            {
-                string Orderno = GetSplitValue;
-            }
             cmd.CommandText = "update TABLEORDERNO set MaxOrderNo=@MaxOrderNo where VoucherTypeID=@VchID";
             cmd.Parameters.Clear();
             cmd.Parameters.AddWithValue("@MaxOrderNo", orderno.ToString());
@@ -580,11 +571,6 @@ namespace EVSAVEL
             {
                     if (CartViewModels.Count >0 ) {
                     dt = Convert.ToDateTime(DateTime.Now.ToString("dd-MMM-yyyy HH:mm:ss"));
-                    string[] SplitterValue = txtOrderNo.Text.Split('-');
-                    foreach (string GetSplitValue in SplitterValue)
-                    {
-                        string Orderno = GetSplitValue;
-                    }
                     cmd.CommandText = "Insert into TABLEORDER(InvNo,AutoNum,InvDate,VchType,TABLEID,BillAmt,CCID,PLID,ROWCOUNT) Values (@InvNo,@AutoNum,@InvDate,@VchType,@TableID,@BillAmt,@CCID,@PLID,@RowCount)";
                     cmd.Parameters.Clear();
                     cmd.Parameters.AddWithValue("@InvNo", txtOrderNo.Text);
@@ -669,7 +655,6 @@ namespace EVSAVEL
                             {
 
                                 syncstatus = 4;
-                                new sqconnection();
                                 obj1.sync(sqconnection.cloud, sqconnection.code, sqconnection.mVchID, sqconnection.waiter);
                                 connection.Close();
                             }
@@ -737,8 +722,6 @@ namespace EVSAVEL
 
                             while (sdr.Read())
                             {
-                                string orderno = sdr["OrderNo"].ToString();
-                                string invoice = sdr["InvNumber"].ToString();
                                 DateTime dt = Convert.ToDateTime(sdr["Date"].ToString());
                                 string sqlDate1 = dt.ToString("dd-MMM-yyyy HH:mm:ss");
                                 obj.sync(sdr["ItemID"].ToString(), sdr["Rate"].ToString(), sdr["qty"].ToString(), "0",

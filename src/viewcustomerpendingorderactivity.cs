@@ -122,8 +122,7 @@ namespace EVSAVEL
         /// </summary>
         public override void OnBackPressed()
         {
-            var intent = new Intent();
-            intent = new Intent(this, typeof(orderheadingactivity));
+            var intent = new Intent(this, typeof(orderheadingactivity));
             this.Finish();
             StartActivity(intent);
             return;
@@ -179,7 +178,6 @@ namespace EVSAVEL
                     sdata.Clear();
                     while (reader.Read())
                     {
-                        string id = reader["InvDate"].ToString();
                         // The local store keeps a single InvDate, so it fills both the date and
                         // the time columns.
                         sdata.Add(new griddata(reader["OrderNo"].ToString(), reader["TableName"].ToString(), reader["InvDate"].ToString(), reader["InvDate"].ToString(), reader["PLid"].ToString(), reader["tableID"].ToString(), reader["OrderNo"].ToString()));
@@ -208,8 +206,7 @@ namespace EVSAVEL
                     using (SqlConnection connection = new SqlConnection("Data Source=" + sqconnection.cloud + ";Initial Catalog=" + sqconnection.code + ";User ID=sa;Password=<password>"))
                     {
                         connection.Open();
-                        SqlCommand dbcmd;
-                        dbcmd = connection.CreateCommand();
+                        SqlCommand dbcmd = connection.CreateCommand();
                         if (tableid == "All")
                         {
                             // Only orders of the current waiter that are neither processed nor
@@ -352,8 +349,7 @@ namespace EVSAVEL
                     using (SqlConnection connection = new SqlConnection("Data Source=" + sqconnection.cloud + ";Initial Catalog=" + sqconnection.code + ";User ID=sa;Password=<password>"))
                     {
                         connection.Open();
-                        SqlCommand dbcmd;
-                        dbcmd = connection.CreateCommand();
+                        SqlCommand dbcmd = connection.CreateCommand();
                         dbcmd.CommandText = "update tblorder set tableid=@tableid where InvID=@invid";
                         dbcmd.Parameters.AddWithValue("@tableid", (object)tableid ?? DBNull.Value);
                         // OrderNo was set from sqconnection.Orderno when the shift was confirmed, and that
