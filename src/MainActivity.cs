@@ -44,7 +44,7 @@ namespace EVSAVEL
         Spinner spinner;
         Button select;
         bool registered;
-        int i;
+        int companycount;
         string id;
         string name;
         int companyid;
@@ -98,7 +98,7 @@ namespace EVSAVEL
                     // Convert.ToInt32 throws for text that is not a number, and the catch below
                     // shows that message in a toast. Read() is not checked, so an empty result
                     // also ends up in the catch.
-                    i = Convert.ToInt32(v["id"].ToString());
+                    companycount = Convert.ToInt32(v["id"].ToString());
                     v.Close();
                     // When all three fields are filled, this branch does nothing and the work is
                     // left to ok_Click. The registered path below runs only when at least one
@@ -106,7 +106,7 @@ namespace EVSAVEL
                     if (txtcloudname.Text != "" && txtclientid.Text != "" && txtmobile.Text != "")
                     {
                     }
-                    else if (registered == true && i > 0)
+                    else if (registered == true && companycount > 0)
                     {
                         sqconnection.exist = 1;
                         // Finish and StartActivity are queued and do not return early. The IMEI

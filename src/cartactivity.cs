@@ -428,8 +428,8 @@ namespace EVSAVEL
     {
         List<CartViewModel> CartViewModels;
 
-        public CartViewModelAdapter(Context Context, int NoteListRowId, List<CartViewModel> CartViewModelS)
-        : base(Context, NoteListRowId, CartViewModelS)
+        public CartViewModelAdapter(Context Context, int resource, List<CartViewModel> CartViewModelS)
+        : base(Context, resource, CartViewModelS)
         {
             CartViewModels = CartViewModelS;
        

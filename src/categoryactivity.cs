@@ -176,8 +176,8 @@ namespace EVSAVEL
         }
         List<ItemData> ItemDataList;
 
-        public ItemDataAdapter(Context Context, int NoteListRowId, List<ItemData> ItemDataList1)
-            : base(Context, NoteListRowId, ItemDataList1)
+        public ItemDataAdapter(Context Context, int resource, List<ItemData> ItemDataList1)
+            : base(Context, resource, ItemDataList1)
         {
             ItemDataList = ItemDataList1;
 

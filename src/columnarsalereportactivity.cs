@@ -50,7 +50,7 @@ namespace EVSAVEL
             imgbtn = FindViewById<ImageButton>(Resource.Id.imgbtn);
             btnview = FindViewById<Button>(Resource.Id.btnview);
 
-            ls.Adapter = new superawesomemodelAdapter(this, Resource.Layout.maingriddata, getAllNotes("c"));
+            ls.Adapter = new superawesomemodelAdapter(this, Resource.Layout.maingriddata, getitems("c"));
             btnview.Click += btnview_Click;
 
             imgbtn.Click += imgbtn_Click;
@@ -66,7 +66,7 @@ namespace EVSAVEL
         {
             search = true;
             SuperAwesomeModels.Clear();
-            ls.Adapter = new superawesomemodelAdapter(this, Resource.Layout.maingrid1data, getAllNotes("c"));
+            ls.Adapter = new superawesomemodelAdapter(this, Resource.Layout.maingrid1data, getitems("c"));
         }
 
         void btnview_Click(object sender, EventArgs e)
@@ -112,7 +112,7 @@ namespace EVSAVEL
             search = true;
             SuperAwesomeModels.Clear();
 
-            ls.Adapter = new superawesomemodelAdapter(this, Resource.Layout.maingrid1data, getAllNotes("c"));
+            ls.Adapter = new superawesomemodelAdapter(this, Resource.Layout.maingrid1data, getitems("c"));
 
 
         }
@@ -137,7 +137,7 @@ namespace EVSAVEL
         }
 
 
-        List<SuperAwesomeModel> getAllNotes(string i)
+        List<SuperAwesomeModel> getitems(string i)
         {
 
             try
@@ -153,11 +153,11 @@ namespace EVSAVEL
                     connection.Open();
                     command.CommandText = "select PriceListID from TABLETABLE where TableId=@tableid";
                     command.Parameters.AddWithValue("@tableid", sqconnection.tableID);
-                    var name = command.ExecuteReader();
+                    var reader = command.ExecuteReader();
 
-                    while (name.Read())
+                    while (reader.Read())
                     {
-                        plid = name["PriceListID"].ToString();
+                        plid = reader["PriceListID"].ToString();
                         if (plid != "0")
                         {
                             pricelist = true;
@@ -165,7 +165,7 @@ namespace EVSAVEL
                         else
                             pricelist = false;
                     }
-                    name.Close();
+                    reader.Close();
                     command.Dispose();
                 }
                 connection.Close();
@@ -177,14 +177,14 @@ namespace EVSAVEL
 
                     command.CommandText = "select SubWindowCategoryIDs from TABLEVOUCHER where VchID=@vchid";
                     command.Parameters.AddWithValue("@vchid", sqconnection.mVchID);
-                    var name = command.ExecuteReader();
+                    var reader = command.ExecuteReader();
 
-                    while (name.Read())
+                    while (reader.Read())
                     {
-                        sqconnection.mVoucherCategoryIDS = name["SubWindowCategoryIDs"].ToString();
+                        sqconnection.mVoucherCategoryIDS = reader["SubWindowCategoryIDs"].ToString();
 
                     }
-                    name.Close();
+                    reader.Close();
                     command.Dispose();
                 }
                 connection.Close();

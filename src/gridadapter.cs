@@ -14,8 +14,8 @@ namespace EVSAVEL
     {
         List<griddata> griddatas;
 
-        public gridadapter(Context Context, int NoteListRowId, List<griddata> griddataS)
-            : base(Context, NoteListRowId, griddataS)
+        public gridadapter(Context Context, int resource, List<griddata> griddataS)
+            : base(Context, resource, griddataS)
         {
             griddatas = griddataS;
 

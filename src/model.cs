@@ -26,8 +26,8 @@ namespace EVSAVEL
     class superawesomemodelAdapter : ArrayAdapter
     {
         private List<SuperAwesomeModel> SuperAwesomeModels;
-        public superawesomemodelAdapter(Context Context, int NoteListRowId, List<SuperAwesomeModel> SuperAwesomeModelS)
-            : base(Context, NoteListRowId, SuperAwesomeModelS)
+        public superawesomemodelAdapter(Context Context, int resource, List<SuperAwesomeModel> SuperAwesomeModelS)
+            : base(Context, resource, SuperAwesomeModelS)
         {
             SuperAwesomeModels = SuperAwesomeModelS;
         }

@@ -13,8 +13,8 @@ namespace EVSAVEL
     class spinnerAdapter : ArrayAdapter
     {
         private List<spinnerdata> spinnerdatas;
-        public spinnerAdapter(Context Context, int NoteListRowId, List<spinnerdata> spinnerdataS)
-            : base(Context, NoteListRowId, spinnerdataS)
+        public spinnerAdapter(Context Context, int resource, List<spinnerdata> spinnerdataS)
+            : base(Context, resource, spinnerdataS)
         {
             // The base adapter receives this same list, so Count and the base's items stay in step
             // only while the same instance is used for both.

@@ -46,8 +46,8 @@ namespace EVSAVEL
     {
         Button login;
         EditText uname, pwd;
-        bool username;
-        string z = "";
+        bool loginfailed;
+        string encodedpassword = "";
         bll obj = new bll();
         sqconnection obj1 = new sqconnection();
         Spinner s;
@@ -195,11 +195,11 @@ namespace EVSAVEL
                         {
                             Intent i = new Intent(this, typeof(orderheadingactivity));
                             sqconnection.UserName = uname.Text.ToString();
-                            z = "";
+                            encodedpassword = "";
                             if (pwd.Text.ToString() == "admin")
-                                z = "admin";
+                                encodedpassword = "admin";
                             else
-                                decript(pwd.Text.ToUpper());
+                                encode(pwd.Text.ToUpper());
 
                             string folder1 = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments);
                             Directory.CreateDirectory(folder1);
@@ -210,11 +210,11 @@ namespace EVSAVEL
                                 connection.Open();
                                 command1.CommandText = "select * from TABLEUSER where UserName=@username and pwd=@pwd";
                                 command1.Parameters.AddWithValue("@username", uname.Text.ToUpper());
-                                command1.Parameters.AddWithValue("@pwd", z);
-                                var name = command1.ExecuteReader();
-                                z = "";
-                                username = true;
-                                while (name.Read())
+                                command1.Parameters.AddWithValue("@pwd", encodedpassword);
+                                var reader = command1.ExecuteReader();
+                                encodedpassword = "";
+                                loginfailed = true;
+                                while (reader.Read())
                                 {
                                     var pref = PreferenceManager.GetDefaultSharedPreferences(Android.App.Application.Context);
                                     string uname1 = uname.Text.ToString();
@@ -231,22 +231,22 @@ namespace EVSAVEL
                                         pref.Edit().PutString("loginremember", "0").Commit();
                                     }
 
-                                    sqconnection.waiter = name["EmpID"].ToString();
-                                    sqconnection.mVchID = name["KOTVchTypeID"].ToString();
-                                    sqconnection.mPrefix = name["KOTPrefix"].ToString();
-                                    if (name["GroupID"].ToString() != "1")
+                                    sqconnection.waiter = reader["EmpID"].ToString();
+                                    sqconnection.mVchID = reader["KOTVchTypeID"].ToString();
+                                    sqconnection.mPrefix = reader["KOTPrefix"].ToString();
+                                    if (reader["GroupID"].ToString() != "1")
                                     {
                                         sqconnection.privilage = "admin";
-                                        username = false;
+                                        loginfailed = false;
                                         Finish();
                                         StartActivity(i);
-                                        username = false;
+                                        loginfailed = false;
                                     }
                                     else
                                     {
                                         Finish();
                                         StartActivity(i);
-                                        username = false;
+                                        loginfailed = false;
                                         sqconnection.privilage = "";
                                     }
 
@@ -269,7 +269,7 @@ namespace EVSAVEL
                     }
                     Toast.MakeText(this, message, ToastLength.Long).Show();
                 }
-                if (username)
+                if (loginfailed)
                 {
                     Toast.MakeText(this, "Check Username and password", ToastLength.Long).Show();
                     login.Visibility = ViewStates.Visible;
@@ -278,12 +278,12 @@ namespace EVSAVEL
             });
         }
 
-        public void decript(string word)
+        public void encode(string word)
         {
             byte[] data = System.Text.Encoding.ASCII.GetBytes(word);
             for (int i = 0; i < data.Length; i++)
             {
-                z = z + data[i];
+                encodedpassword = encodedpassword + data[i];
             }
         }
     }

@@ -20,7 +20,7 @@ namespace EVSAVEL
     {
         static string dbPath = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "cloud.db3");
         List<CartViewModel> CartViewModels = new List<CartViewModel>();
-        private decimal rate;
+        private decimal billamount;
         private ListView ls;
         private ImageButton btnSave, btnCancel, btnAdd;
         List<SuperAwesomeModel> offlinelist = new List<SuperAwesomeModel>();
@@ -76,8 +76,8 @@ namespace EVSAVEL
                 linheading.Visibility = ViewStates.Visible;
                 linlistheading.Visibility = ViewStates.Visible;
                 idsave.Visibility = ViewStates.Visible;
-                ls.Adapter = new CartViewModelAdapter(this, Resource.Layout.list_item, (getAllNotes()));
-                txtAmount.Text = rate.ToString();
+                ls.Adapter = new CartViewModelAdapter(this, Resource.Layout.list_item, getcartitems());
+                txtAmount.Text = billamount.ToString();
                 txtTable.Text = sqconnection.TableName.ToString();
                 txtOrderNo.Text = OrderNo;
             }
@@ -90,8 +90,8 @@ namespace EVSAVEL
                 linlistheading.Visibility = ViewStates.Visible;
                 idsave.Visibility = ViewStates.Visible;
                 spinnertable.Visibility = ViewStates.Gone;
-                ls.Adapter = new CartViewModelAdapter(this, Resource.Layout.list_item, (getAllNotes()));
-                txtAmount.Text = rate.ToString();
+                ls.Adapter = new CartViewModelAdapter(this, Resource.Layout.list_item, getcartitems());
+                txtAmount.Text = billamount.ToString();
                 txtTable.Text = sqconnection.TableName.ToString();
                 txtOrderNo.Text = OrderNo;
                 idsave.Visibility = ViewStates.Gone;
@@ -103,8 +103,8 @@ namespace EVSAVEL
                 linheading.Visibility = ViewStates.Visible;
                 linlistheading.Visibility = ViewStates.Visible;
                 idsave.Visibility = ViewStates.Visible;
-                ls.Adapter = new CartViewModelAdapter(this, Resource.Layout.list_item, (getAllNotes()));
-                txtAmount.Text = rate.ToString();
+                ls.Adapter = new CartViewModelAdapter(this, Resource.Layout.list_item, getcartitems());
+                txtAmount.Text = billamount.ToString();
                 txtTable.Text = sqconnection.TableName.ToString();
                 ordernofn();
             }
@@ -257,13 +257,13 @@ namespace EVSAVEL
                 decimal qty = Convert.ToDecimal(slde["qty"].ToString());
                 decimal rates = Math.Round(rate1, 2, MidpointRounding.ToEven);
                 decimal total = Math.Round(qty * rate1, 2, MidpointRounding.ToEven);
-                rate = rate + total;
+                billamount = billamount + total;
                 i = i + 1;
                 CartViewModels.Add(new CartViewModel(i.ToString(), slde["itemname"].ToString() + "_" + slde["itemid"].ToString(), slde["qty"].ToString(), rates.ToString(), total.ToString(), slde["InstructionId"].ToString(), slde["Instruction"].ToString()));
             }
             return CartViewModels;
         }
-        private List<CartViewModel> getAllNotes()
+        private List<CartViewModel> getcartitems()
         {
             try
             {
@@ -301,7 +301,7 @@ namespace EVSAVEL
                                     decimal qty = Convert.ToDecimal(slde["qty"].ToString());
                                     decimal rates = Math.Round(rate1, 2, MidpointRounding.ToEven);
                                     decimal total = Math.Round(qty * rate1, 2, MidpointRounding.ToEven);
-                                    rate = rate + total;
+                                    billamount = billamount + total;
                                     CartViewModels.Add(new CartViewModel(noOfRows.ToString(), slde["ItemName"].ToString() + "_" + slde["ItemId"].ToString(), slde["qty"].ToString(), rates.ToString(), total.ToString(), slde["InstructionID"].ToString(), slde["Instruction"].ToString()));
                                     sqconnection.TableName = slde["TableName"].ToString();
 
@@ -333,7 +333,7 @@ namespace EVSAVEL
                         decimal qty = Convert.ToDecimal(sdr["qty"].ToString());
                         decimal rates = Math.Round(rate1, 2, MidpointRounding.ToEven);
                         decimal total = Math.Round(qty * rate1, 2, MidpointRounding.ToEven);
-                        rate = rate + total;
+                        billamount = billamount + total;
                         noOfRows1 = noOfRows1 + 1;
                         CartViewModels.Add(new CartViewModel(noOfRows1.ToString(), sdr["ItemName"].ToString() + "_" + sdr["ItemId"].ToString(), sdr["qty"].ToString(), rates.ToString(), total.ToString(), sdr["InstructionID"].ToString(), sdr["Instruction"].ToString()));
 
@@ -578,7 +578,7 @@ namespace EVSAVEL
                     cmd.Parameters.AddWithValue("@InvDate", dt.ToString());
                     cmd.Parameters.AddWithValue("@VchType", Convert.ToInt16(sqconnection.mVchID.ToString()));
                     cmd.Parameters.AddWithValue("@TableID", Convert.ToInt16(sqconnection.tableID.ToString()));
-                    cmd.Parameters.AddWithValue("@BillAmt", rate);
+                    cmd.Parameters.AddWithValue("@BillAmt", billamount);
                     cmd.Parameters.AddWithValue("@CCID", sqconnection.ccid);
                     cmd.Parameters.AddWithValue("@PLID", sqconnection.PriceListID);
                     cmd.Parameters.AddWithValue("@RowCount", CartViewModels.Count);

@@ -44,37 +44,37 @@ namespace EVSAVEL
             // The stored table is reset to "All" so the spinner below starts on the "All" entry,
             // provided getTable includes an item with that name.
             sqconnection.TableName = "All";
-            var spinner = new spinnerAdapter(this, Resource.Layout.spinnerlayout, obj1.getTable());
-            spinnertable.Adapter = spinner;
+            var tableadapter = new spinnerAdapter(this, Resource.Layout.spinnerlayout, obj1.getTable());
+            spinnertable.Adapter = tableadapter;
             if (sqconnection.TableName != null)
             {
                 // obj1.sdata is read here, so getTable is assumed to have filled it as well as
                 // returning the list given to the adapter.
                 for (int i = 0; i < obj1.sdata.Count; i++)
                 {
-                    string id = obj1.sdata.ElementAt(i).Name.ToString();
-                    if (sqconnection.TableName == id)
+                    string name = obj1.sdata.ElementAt(i).Name.ToString();
+                    if (sqconnection.TableName == name)
                     {
                         spinnertable.SetSelection(i);
                         break;
                     }
                 }
             }
-            spinner.SetDropDownViewResource(Android.Resource.Layout.SimpleSpinnerDropDownItem);
+            tableadapter.SetDropDownViewResource(Android.Resource.Layout.SimpleSpinnerDropDownItem);
             // OfflineOrders decides the source: 2 and 3 read from the server, 1 reads the local
             // SQLite store; any other value leaves the grid empty.
             if (sqconnection.OfflineOrders == 2 || sqconnection.OfflineOrders == 3)
             {
                 sdata = PendingKot("All");
-                var gridadapter12 = new gridadapter(this, Resource.Layout.griddata_adapter, sdata);
-                list.Adapter = gridadapter12;
+                var orderadapter = new gridadapter(this, Resource.Layout.griddata_adapter, sdata);
+                list.Adapter = orderadapter;
             }
             else if (sqconnection.OfflineOrders == 1)
             {
 
                 sdata = offlinekot("All");
-                var gridadapter12 = new gridadapter(this, Resource.Layout.griddata_adapter, sdata);
-                list.Adapter = gridadapter12;
+                var orderadapter = new gridadapter(this, Resource.Layout.griddata_adapter, sdata);
+                list.Adapter = orderadapter;
             }
             // Handlers are attached after the first load; Android raises ItemSelected for the
             // initial spinner selection, so the list loads a second time once the view is laid
@@ -368,8 +368,8 @@ namespace EVSAVEL
                 // After the move the grid reloads all tables from the server, whatever table the
                 // spinner shows.
                 sdata = PendingKot("All");
-                var gridadapter12 = new gridadapter(this, Resource.Layout.griddata_adapter, sdata);
-                list.Adapter = gridadapter12;
+                var orderadapter = new gridadapter(this, Resource.Layout.griddata_adapter, sdata);
+                list.Adapter = orderadapter;
                 Toast.MakeText(this, "Table  " + rb.Text + "  has been changed for the order " + OrderNo, ToastLength.Short).Show();
             }
             else
