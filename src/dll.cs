@@ -7,21 +7,26 @@ namespace EVSAVEL
     class dll
     {
         string str = Environment.GetEnvironmentVariable("DCSONLINE") ?? "Data Source=sqlserver.example,3300;Initial Catalog=DCSONLINE;User ID=sa;Password=YOUR_DB_PASSWORD";
-        public SqlDataReader read(string s, string cloud)
+        // The reader closes the connection when it is closed; a command that fails closes it at once.
+        static SqlDataReader executereader(SqlCommand cmd)
         {
-            SqlConnection con = new SqlConnection("Data Source=" + cloud + ";Initial Catalog=RALNEZOStartup;User ID=sa;Password=YOUR_DB_PASSWORD");
-            SqlCommand cmd = new SqlCommand(s);
-            cmd.Connection = con;
-            con.Open();
             try
             {
                 return cmd.ExecuteReader(CommandBehavior.CloseConnection);
             }
             catch
             {
-                con.Close();
+                cmd.Connection.Close();
                 throw;
             }
+        }
+        public SqlDataReader read(string s, string cloud)
+        {
+            SqlConnection con = new SqlConnection("Data Source=" + cloud + ";Initial Catalog=RALNEZOStartup;User ID=sa;Password=YOUR_DB_PASSWORD");
+            SqlCommand cmd = new SqlCommand(s);
+            cmd.Connection = con;
+            con.Open();
+            return executereader(cmd);
         }
         public DataTable read1(string s, string cloud)
         {
@@ -50,15 +55,7 @@ namespace EVSAVEL
                 cmd.Parameters.AddWithValue("@p" + i, values[i]);
             }
             con.Open();
-            try
-            {
-                return cmd.ExecuteReader(CommandBehavior.CloseConnection);
-            }
-            catch
-            {
-                con.Close();
-                throw;
-            }
+            return executereader(cmd);
         }
         public SqlDataReader read4(string s)
         {
@@ -66,15 +63,7 @@ namespace EVSAVEL
             SqlCommand cmd = new SqlCommand(s);
             cmd.Connection = con;
             con.Open();
-            try
-            {
-                return cmd.ExecuteReader(CommandBehavior.CloseConnection);
-            }
-            catch
-            {
-                con.Close();
-                throw;
-            }
+            return executereader(cmd);
         }
         public int insert(string spname, string[] param, string[] values, string cloud, string database)
         {
@@ -119,15 +108,7 @@ namespace EVSAVEL
             SqlCommand cmd = new SqlCommand(spname);
             cmd.Connection = con;
             con.Open();
-            try
-            {
-                return cmd.ExecuteReader(CommandBehavior.CloseConnection);
-            }
-            catch
-            {
-                con.Close();
-                throw;
-            }
+            return executereader(cmd);
 
         }
     }
